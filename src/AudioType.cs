@@ -1,0 +1,8 @@
+using Godot;
+
+public enum AudioType
+{
+    Master,
+    Music,
+    Effect
+}

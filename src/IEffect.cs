@@ -1,0 +1,6 @@
+using Godot;
+
+public interface IEffect : IPoolable
+{
+    void Start();
+}

@@ -1,0 +1,8 @@
+using Godot;
+
+public interface IPoolable
+{
+    PackedScene GetPoolScene();
+    void PoolInit();
+    void PoolRelease();    
+}

@@ -1,0 +1,7 @@
+using Godot;
+
+public class NormalTipper : Tipper {
+    public override void _Ready() {
+        Tip();
+    }
+}

@@ -1,0 +1,7 @@
+using Godot;
+
+public class TextReceiver : Label {
+    public void Message(object s) {
+        Text = s.ToString();
+    }
+}

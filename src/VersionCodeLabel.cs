@@ -1,0 +1,7 @@
+using Godot;
+
+public class VersionCodeLabel : Label {
+    public override void _Ready() {
+        Text = "V 1.8";
+    }
+}
