@@ -299,7 +299,7 @@ public class Ammo : Node2D, IPoolable
 
         if (!explosive)
         {
-            if (target.TakeDamage(d, extraAccuracy, isLaser ? DamageType.Laser : DamageType.Common))
+            if (target.TakeDamage(d, extraAccuracy, isLaser ? DamageType.Laser : DamageType.Normal))
             {
                 CreateDamageText(d, pattern == MovePattern.Laser ? target.GlobalPosition + pos : pos);
             }

@@ -10,7 +10,7 @@ public class BTLeaf : BTNode
 
     }
 
-    public T Get<T>(string key,T defaultValue)
+    public T Get<T>(string key,T defaultValue = default)
     {
         if (mDict.ContainsKey(key))
         {

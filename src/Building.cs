@@ -16,13 +16,13 @@ public class Building : Component2D<Unit> {
         Host.speed = 0;
 
         Host.Register(this);
-        if(Host.team == Team.Blue && Game.IsValid()) {
+        if(Host.team == Team.Player && Game.IsValid()) {
             Game.Player.AddBuilding(Host);
         }
     }
 
     public override void _ExitTree() {
-        if(Host.team == Team.Blue && Game.IsValid()) {
+        if(Host.team == Team.Player && Game.IsValid()) {
             Game.Player.RemoveBuilding(Host);
         }
     }

@@ -17,7 +17,7 @@ public class DebugText : Label
 public static class Log
 {
     // 日志
-    public static void I(Node sender, string msg)
+    public static void I(Node sender, string msg = "")
     {
         if (GlobalData.EnableLog)
         {

@@ -21,7 +21,7 @@ public class Gainer : UnitComponent
         }
         // For units of any other team the timer is never set up and _Ready of the base class is
         // skipped, so the unit is not registered.
-        if (GetNode<Unit>("..").team != Team.Self)
+        if (GetNode<Unit>("..").team != Team.Player)
         {
             return;
         }

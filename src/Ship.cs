@@ -40,7 +40,7 @@ public class Ship : Component2D<Unit>
             Host.team = Team.Enemy;
         }
 
-        if(Game.Player!=null && Host.team==Team.Self)
+        if(Game.Player!=null && Host.team==Team.Player)
         {
             Game.Player.AddShip(this);
         }
@@ -94,7 +94,7 @@ public class Ship : Component2D<Unit>
 
     public override void _ExitTree()
     {
-        if (Game.Player != null && Host.team == Team.Self)
+        if (Game.Player != null && Host.team == Team.Player)
         {
             Game.Player.RemoveShip(this);
         }

@@ -160,9 +160,9 @@ public class Turret : RangedUnitComponent
         {
             Rotate(Mathf.Deg2Rad(rotateSpeed) * delta * Mathf.Sign(GetDirection().AngleTo(tragetDirection)));
         }
-        if (isLaser && Object.IsInstanceValid(laser))
+        if (isLaser && Godot.Object.IsInstanceValid(laser))
         {
-            readyToFire = Object.IsInstanceValid(target) && (!requireAim || Mathf.Abs(GetDirection().AngleTo(tragetDirection)) <= Mathf.Deg2Rad(2));
+            readyToFire = Godot.Object.IsInstanceValid(target) && (!requireAim || Mathf.Abs(GetDirection().AngleTo(tragetDirection)) <= Mathf.Deg2Rad(2));
 
             if (!readyToFire)
             {
@@ -371,13 +371,13 @@ public class Turret : RangedUnitComponent
 
     public bool IsFiring()
     {
-        readyToFire = Object.IsInstanceValid(target) && (!requireAim || Mathf.Abs(GetDirection().AngleTo(tragetDirection)) <= Mathf.Deg2Rad(2));
+        readyToFire = Godot.Object.IsInstanceValid(target) && (!requireAim || Mathf.Abs(GetDirection().AngleTo(tragetDirection)) <= Mathf.Deg2Rad(2));
         return readyToFire;
     }
 
     public bool HasTarget()
     {
-        return Object.IsInstanceValid(target);
+        return Godot.Object.IsInstanceValid(target);
     }
 
     public Unit GetTarget()
@@ -397,7 +397,7 @@ public class Turret : RangedUnitComponent
 
     public bool IsTargetValid()
     {
-        return target != null && target.IsEnabled && Object.IsInstanceValid(target);
+        return target != null && target.IsEnabled && Godot.Object.IsInstanceValid(target);
     }
 
     public bool IsAValidTarget(Unit u)

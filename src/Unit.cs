@@ -181,6 +181,7 @@ public class Unit : Area2D,IDataProvider, IPoolable
         if (team == Team.Enemy)
         {
             Game.EnemySpawner.RemoveEnemy(this);
+            EnemyManager.Remove(this);
         }
         EmitSignal("Destroyed");
 

@@ -1,0 +1,80 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Godot;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// A start of the game in this process, as the program would run it, with a fresh user:// folder
+/// unless one is given. The scripts' static state is set back first, as a new process would have it.
+/// </summary>
+public sealed class Play : IDisposable
+{
+    private readonly StringWriter errors = new StringWriter();
+
+    public Start Start { get; }
+    public string UserDir { get; }
+
+    /// <summary>The scripts' static fields as the program starts with them.</summary>
+    private static readonly (FieldInfo field, object value)[] initial = typeof(Start).Assembly.GetTypes()
+        .Where(t => !t.ContainsGenericParameters)
+        .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+        .Where(f => !f.IsLiteral && !f.IsInitOnly)
+        .Select(f => (f, f.GetValue(null)))
+        .ToArray();
+
+    public Play(string userDir = null)
+    {
+        UserDir = userDir ?? System.IO.Directory.CreateTempSubdirectory("td").FullName;
+        foreach (var (field, value) in initial)
+        {
+            // Values stay; arrays and collections start again empty, as they begin.
+            field.SetValue(null, value switch
+            {
+                null or string or ValueType or Delegate => value,
+                Array a => a.Clone(),
+                _ => Activator.CreateInstance(value.GetType()),
+            });
+        }
+        Console.SetError(errors);
+        Start = Start.Boot(UserDir);
+        Wait(0.05f);
+    }
+
+    public Play Do(params string[] commands)
+    {
+        foreach (var c in commands)
+            Start.Do(c);
+        return this;
+    }
+
+    public Play Wait(float seconds) => Do(FormattableString.Invariant($"wait {seconds}"));
+
+    public T Get<T>(string path) where T : class => Start.Find(path) as T;
+
+    public Node Scene => Start.Tree.CurrentScene;
+
+    /// <summary>Lets the frames run until the condition holds, for at most the given seconds.</summary>
+    public bool Until(Func<bool> condition, float seconds)
+    {
+        for (float t = 0; t < seconds; t += Start.FrameTime)
+        {
+            if (condition())
+                return true;
+            Start.Frame();
+        }
+        return condition();
+    }
+
+    public string Errors => errors.ToString();
+
+    /// <summary>No script threw while the test ran.</summary>
+    public void Dispose()
+    {
+        Console.SetError(new StreamWriter(Console.OpenStandardError()) { AutoFlush = true });
+        Assert.DoesNotContain("Unhandled exception", Errors);
+    }
+}
