@@ -152,6 +152,8 @@ namespace Godot
 
         private static object Lerp(object from, object to, float t)
         {
+            if (t >= 1)
+                return to;
             switch (from)
             {
                 case float f:
@@ -163,7 +165,7 @@ namespace Godot
                 case Color c:
                     return c.LinearInterpolate((Color)to, t);
                 default:
-                    return t >= 1 ? to : from;
+                    return from;
             }
         }
     }

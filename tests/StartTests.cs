@@ -1,0 +1,136 @@
+using File = System.IO.File;
+using Path = System.IO.Path;
+using System.Linq;
+using Godot;
+using Xunit;
+
+/// <summary>The start: saved data, settings, version and policy panels, music.</summary>
+public class StartTests
+{
+    private const string Ui = "PlanetSystem/UI/";
+
+    [Fact]
+    public void ASecondStartReadsBackWhatTheFirstSaved()
+    {
+        string dir;
+        using (var first = new Play())
+        {
+            dir = first.UserDir;
+            foreach (var f in new[] { "global.td", "levels.td", "progress.td", "research.td", "tipper.td", "challenge.td" })
+                Assert.True(File.Exists(Path.Combine(dir, f)), f);
+            Assert.Contains("[Global]", File.ReadAllText(Path.Combine(dir, "global.td")));
+            Assert.Contains("[Setting]", File.ReadAllText(Path.Combine(dir, "global.td")));
+
+            GlobalData.ResearchPoint = 7;
+            first.Do("press " + Ui + "Btn_Settings", "press " + Ui + "Settings/VBox/DamageText/Check");
+            LevelData.SetState("1-1", LevelState.Passed);
+            ResearchData.SetState("Laser", true);
+            ProgressData.AddProgress("Levels", 2);
+            GlobalData.Save();
+        }
+        using var second = new Play(dir);
+        Assert.Equal(7, GlobalData.ResearchPoint);
+        Assert.False(GlobalData.ShowDamageText);
+        Assert.Equal(LevelState.Passed, LevelData.GetState("1-1"));
+        Assert.True(ResearchData.GetState("Laser") && ResearchData.GetState("MG") && ResearchData.GetState("Solar"));
+        Assert.Equal(2, ProgressData.GetProgress("Levels"));
+        Assert.Equal(9, GlobalData.LastVersionCode);
+    }
+
+    [Fact]
+    public void EachMinuteOfPlayAddsToTotalTime()
+    {
+        using var play = new Play();
+        for (int i = 0; i < 119; i++)
+            GlobalData.timer.EmitSignal("timeout");
+        Assert.Equal(1, ProgressData.GetProgress("TotalTimeMin"));
+        GlobalData.timer.EmitSignal("timeout");
+        Assert.Equal(2, ProgressData.GetProgress("TotalTimeMin"));
+    }
+
+    [Fact]
+    public void TheSettingsPanelChangesAndSavesEachSetting()
+    {
+        using var play = new Play();
+        var settings = Ui + "Settings/VBox/";
+        play.Do("press " + Ui + "Btn_Settings");
+        Assert.True(play.Get<SimpleControl>(Ui + "Settings").Visible);
+
+        play.Do("slide " + settings + "Music/HBox/Slider 30", "slide " + settings + "CamSpeed/HBox/Slider 150");
+        Assert.Equal(0.3f, GlobalData.VolumeMusic, 3);
+        Assert.Equal(GD.Linear2Db(0.3f), AudioServer.GetBusVolumeDb(1), 3);
+        Assert.Equal(1.5f, GlobalData.CamChaseSpeed, 3);
+        Assert.Equal("x1.5", play.Get<Label>(settings + "CamSpeed/HBox/Value").Text);
+
+        play.Do("press " + settings + "BuildButtonPos/Check", "press " + settings + "ShadowOffset/Check", "press " + settings + "UpdateLog/Check");
+        Assert.True(GlobalData.IsBuildButtonAtRightBottom && GlobalData.BuildShadowOffset);
+        Assert.False(GlobalData.AutoShowUpdateLog);
+        var saved = File.ReadAllText(Path.Combine(play.UserDir, "global.td"));
+        Assert.Contains("VolumeMusic=0.3", saved);
+        Assert.Contains("CamChaseSpeed=1.5", saved);
+        Assert.Contains("IsBuildButtonAtRightBottom=true", saved);
+        Assert.Contains("AutoShowUpdateLog=false", saved);
+
+        GlobalData.ResearchPoint = 30;
+        LevelData.SetState("1-1", LevelState.Passed);
+        ResearchData.SetState("Laser", true);
+        play.Do("press " + settings + "Btn_Clear", "press " + settings + "Btn_Close");
+        Assert.False(play.Get<SimpleControl>(Ui + "Settings").Visible);
+        Assert.Equal(0, GlobalData.ResearchPoint);
+        Assert.Equal(LevelState.Avaliable, LevelData.GetState("1-1"));
+        Assert.False(ResearchData.GetState("Laser"));
+        Assert.True(ResearchData.GetState("MG"));
+        Assert.Equal(0, ProgressData.GetProgress("NewToGame"));
+    }
+
+    [Fact]
+    public void TheVersionAndPolicyPanelsShowOnTheFirstStartOnly()
+    {
+        string dir;
+        using (var first = new Play())
+        {
+            dir = first.UserDir;
+            Assert.True(first.Get<VersionPanel>(Ui + "VersionPanel").Visible);
+            Assert.True(first.Get<PolicyPanel>(Ui + "PolicyPanel").Visible);
+            Assert.Equal("V 1.8", first.Get<Label>(Ui + "Version").Text);
+            Assert.Equal(1, ProgressData.GetProgress("NewToGame"));
+            // The update message's progress was added for a version before 9, then counted by its mark.
+            Assert.True(first.Get<MessageMark>("PlanetSystem/UpdateMessage").Visible);
+            Assert.Equal(0, ProgressData.GetProgress("Msg1-1"));
+            first.Do("press " + Ui + "PolicyPanel/Btn_Agree").Wait(0.6f);
+            Assert.False(first.Get<PolicyPanel>(Ui + "PolicyPanel").Visible);
+            Assert.False(first.Get<UIMask>(Ui + "UIMask").Visible);
+            ProgressData.AddProgress("Levels", 1);
+        }
+        using var second = new Play(dir);
+        Assert.False(second.Get<VersionPanel>(Ui + "VersionPanel").Visible);
+        Assert.False(second.Get<PolicyPanel>(Ui + "PolicyPanel").Visible);
+        Assert.False(second.Get<MessageMark>("PlanetSystem/UpdateMessage").Visible);
+        Assert.True(second.Get<MessageMark>("PlanetSystem/VictoryMessage").Visible);
+        Assert.True(second.Get<UIMask>(Ui + "UIMask").Visible);
+    }
+
+    [Fact]
+    public void TheMusicKeepsPlayingOnTheSameKeyAndFadesToANewOne()
+    {
+        using var play = new Play();
+        Assert.True(play.Until(() => play.Get<MusicPlayer>("MusicManager/Music") != null, 2));
+        var map = play.Get<MusicPlayer>("MusicManager/Music");
+        Assert.True(map.Playing);
+        Assert.Equal("Map", map.Key);
+
+        play.Do("press " + Ui + "Btn_Research").Wait(0.5f);
+        Assert.Equal("Research", play.Scene.Name);
+        Assert.Same(map, play.Get<MusicPlayer>("MusicManager/Music"));
+        Assert.False(play.Get<MusicPlayer>("Research/Music").Playing);
+
+        play.Start.Tree.ChangeScene(Scenes.Level1);
+        MusicPlayer Current() => play.Get<Node>("MusicManager").GetChildren().OfType<MusicPlayer>().Last();
+        Assert.True(play.Until(() => Current().Key == "Battle" && !Godot.Object.IsInstanceValid(map), 2));
+        var battle = Current();
+        Assert.Equal("Battle", battle.Key);
+        Assert.True(battle.Playing);
+        Assert.False(Godot.Object.IsInstanceValid(map));
+        Assert.Equal(0, battle.VolumeDb, 3);
+    }
+}
