@@ -63,8 +63,8 @@ public class LevelMark : SelectableArea
             if (LevelData.GetState(ID) != LevelState.Passed)
             {
                 State = LevelState.Avaliable;
+                return;
             }
-            return;
         }
         State = LevelData.GetState(ID);
     }

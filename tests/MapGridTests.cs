@@ -6,9 +6,7 @@ public class MapGridTests
     /// <summary>Enters level 1-1 from the map as a player does: tap its mark, press the panel's button.</summary>
     public static Play EnterLevel(Play play, string id = "1-1")
     {
-        var mark = play.Get<LevelMark>("PlanetSystem/Levels/" + id);
-        var screen = mark.GlobalPosition - play.Get<MainCamera>("PlanetSystem/Cam").GlobalPosition + new Vector2(640, 360);
-        play.Do($"touch 0 {screen.x} {screen.y}", $"release 0 {screen.x} {screen.y}", "press PlanetSystem/UI/LevelInfoPanel/H/Btns/Btn").Wait(0.6f);
+        play.Tap("PlanetSystem/Levels/" + id).Do("press PlanetSystem/UI/LevelInfoPanel/H/Btns/Btn").Wait(0.6f);
         Assert.IsType<Game>(play.Scene.GetNode("Game"));
         return play;
     }

@@ -57,6 +57,22 @@ public sealed class Play : IDisposable
 
     public Node Scene => Start.Tree.CurrentScene;
 
+    /// <summary>Where a world point is on the screen, through the current camera.</summary>
+    public Vector2 ScreenOf(Vector2 world)
+    {
+        var cam = Start.Tree.Root.GetCamera();
+        return cam == null ? world : (world - cam.GlobalPosition) / cam.Zoom + Start.Tree.Root.Size / 2;
+    }
+
+    /// <summary>A finger pressed and lifted on a world point.</summary>
+    public Play Tap(Vector2 world)
+    {
+        var p = ScreenOf(world);
+        return Do(FormattableString.Invariant($"touch 0 {p.x} {p.y}"), FormattableString.Invariant($"release 0 {p.x} {p.y}"));
+    }
+
+    public Play Tap(string path) => Tap(Get<Node2D>(path).GlobalPosition);
+
     /// <summary>Lets the frames run until the condition holds, for at most the given seconds.</summary>
     public bool Until(Func<bool> condition, float seconds)
     {

@@ -89,8 +89,8 @@ public static partial class Scenes
                 ResearchNode("Laser", "激光塔", "解锁激光塔", 10, new Vector2(-100, 200)),
                 ResearchNode("MG2", "双管机枪", "机枪塔可以升级为双管机枪塔", 5, new Vector2(100, 200))),
             ResearchNode("Solar", "太阳能板", "基础资源建筑", 0, new Vector2(200, 0),
-                ResearchNode("Miner", "采矿机", "解锁采矿机", 10, new Vector2(-100, 200)),
-                ResearchNode("Factory", "工厂", "解锁工厂，可以制造舰船", 15, new Vector2(100, 200))));
+                ResearchNode("Miner", "采矿机", "解锁采矿机", 10, new Vector2(0, 200),
+                    ResearchNode("Factory", "工厂", "解锁工厂，可以制造舰船", 15, new Vector2(0, 200)))));
         return N<Node2D>("Research").With(N<Camera2D>("Cam", "Current", true), tree,
             N<CanvasLayer>("UI").With(panel, N<MoneyPanel>("Money"), N<ChangeSceneButton>("Back", "scene", "@last", "delay", 0.3f)),
             N<MusicPlayer>("Music", "Key", "Map"));
