@@ -30,12 +30,13 @@ public class BTSequence : BTParent
             }
             foreach (BTNode c in mChildren)
             {
-                if (c.Run(delta) == BTState.RUNNING)
+                var state = c.Run(delta);
+                if (state == BTState.RUNNING)
                 {
                     last = c;
                     return BTState.RUNNING;
                 }
-                if (c.Run(delta) == BTState.NO)
+                if (state == BTState.NO)
                 {
                     return BTState.NO;
                 }
@@ -64,12 +65,13 @@ public class BTSelector : BTParent
             }
             foreach (BTNode c in mChildren)
             {
-                if (c.Run(delta) == BTState.RUNNING)
+                var state = c.Run(delta);
+                if (state == BTState.RUNNING)
                 {
                     last = c;
                     return BTState.RUNNING;
                 }
-                if (c.Run(delta) == BTState.YES)
+                if (state == BTState.YES)
                 {
                     return BTState.YES;
                 }

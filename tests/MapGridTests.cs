@@ -3,18 +3,10 @@ using Xunit;
 
 public class MapGridTests
 {
-    /// <summary>Enters level 1-1 from the map as a player does: tap its mark, press the panel's button.</summary>
-    public static Play EnterLevel(Play play, string id = "1-1")
-    {
-        play.Tap("PlanetSystem/Levels/" + id).Do("press PlanetSystem/UI/LevelInfoPanel/H/Btns/Btn").Wait(0.6f);
-        Assert.IsType<Game>(play.Scene.GetNode("Game"));
-        return play;
-    }
-
     [Fact]
     public void TheGridKeepsBuildingsOreAndTheBuildRange()
     {
-        using var play = EnterLevel(new Play());
+        using var play = new Play().EnterLevel();
         var map = HTileMap.Instance;
 
         // The base takes the four cells around the origin; the ore comes from the tiles and the Ore sprite.

@@ -73,6 +73,14 @@ public sealed class Play : IDisposable
 
     public Play Tap(string path) => Tap(Get<Node2D>(path).GlobalPosition);
 
+    /// <summary>Enters a level from the map as a player does: tap its mark, press the panel's button.</summary>
+    public Play EnterLevel(string id = "1-1")
+    {
+        Tap("PlanetSystem/Levels/" + id).Do("press PlanetSystem/UI/LevelInfoPanel/H/Btns/Btn").Wait(0.6f);
+        Assert.IsType<Game>(Scene.GetNode("Game"));
+        return this;
+    }
+
     /// <summary>Lets the frames run until the condition holds, for at most the given seconds.</summary>
     public bool Until(Func<bool> condition, float seconds)
     {

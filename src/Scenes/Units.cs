@@ -56,7 +56,7 @@ public static partial class Scenes
             Turret("Missile", 8, 4, 1.5f, "decreaseMode", DamageDecreaseMode.SpeedDecrease, "decreaseFactor", 0.02f)));
         R("Support", () => EnemyShip("Support", "支援舰", 50, 120, EnemyAIType.Support, A(1, 120), Turret("HealLaser", 5, 3, 1, "isHealing", true, "isLaser", true)));
         R("Surround", () => EnemyShip("Surround", "包围舰", 50, 90, EnemyAIType.Surround, A(300),
-            Turret("Shell", 10, 3, 1, "decreaseMode", DamageDecreaseMode.DistanceDecrease, "decreaseFactor", 0.01f)));
+            Turret("Shell", 10, 3, 1, "decreaseMode", DamageDecreaseMode.DistanceDecrease, "decreaseFactor", 0.01f, "maxAngle", 5f)));
         R("Boss", () => EnemyShip("Boss", "旗舰", 600, 40, EnemyAIType.Default, A<int>(),
             Turret("Laser", 15, 5, 2, "isLaser", true, "decreaseMode", DamageDecreaseMode.BuildingDecrease, "decreaseFactor", 0.5f),
             Turret("Missile", 12, 4, 2)));
@@ -98,7 +98,7 @@ public static partial class Scenes
     private static Unit EnemyShip(string id, string name, float hp, float speed, EnemyAIType ai, Godot.Collections.Array<int> arguments, params Node[] turrets)
     {
         return Unit(id, name, "", hp, 20, speed, turrets).With(Ship(false).With(N<Enemy>("Enemy", "type", ai, "arguments", arguments)))
-            .Values("team", Team.Enemy);
+            .Values("team", Team.Enemy, "InitOnReady", true);
     }
 
     private static Building Building(int height, int width) => N<Building>("Building", "height", height, "width", width);
