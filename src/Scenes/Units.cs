@@ -108,7 +108,7 @@ public static partial class Scenes
     private static Gainer Gainer(float time, int credit) => N<Gainer>("Gainer", "deltaTime", time, "creditGain", credit).With(N<Timer>("Timer"));
 
     private static UnitHPBar HPBar(string name) =>
-        N<UnitHPBar>(name, "disappearTime", 2f, "animationLength", 0.2f).With(N<Tween>("Tween"), N<TextureProgress>("Bar"));
+        N<UnitHPBar>(name, "disappearTime", 2f, "animationLength", 0.2f).With(N<Tween>("Tween"), N<TextureProgress>("Bar", "Step", 0.01));
 
     /// <summary>
     /// A turret whose Range area reports targets entering and leaving, and which plays a sound on
