@@ -138,4 +138,33 @@ public class LevelTests
         Assert.False(panel.Visible);
         Assert.True(play.Start.Tree.Paused);
     }
+
+    [Fact]
+    public void TheEndlessLevelKeepsAddingWavesWithABossEveryFifth()
+    {
+        using var play = new Play();
+        LevelData.SetState("1-1", LevelState.Passed);
+        play.Start.Tree.ReloadCurrentScene();
+        play.Wait(0.1f).EnterLevel("1-2");
+
+        int[] Counts(int wave) => Game.EnemySpawner.GetChildren().OfType<EnemyPack>().ElementAt(wave).counts.ToArray();
+        Assert.Equal(5, Game.EnemySpawner.GetChildren().OfType<EnemyPack>().Count());
+        Assert.Equal(new[] { 3, 1, 0, 1, 0 }, Counts(0));
+        Assert.Equal(new[] { 4, 1, 0, 1, 0 }, Counts(1));
+        Assert.Equal(new[] { 0, 0, 0, 0, 1 }, Counts(4));
+        Assert.Equal("下一波： 20", WaveText(play));
+
+        for (int wave = 0; wave < 4; wave++)
+            ClearWave(play);
+        Assert.Equal("Boss波次： 10", WaveText(play));
+        var packs = Game.EnemySpawner.GetChildren().OfType<EnemyPack>().ToArray();
+        Assert.Equal(10, packs.Length);
+        Assert.Equal(new[] { 8, 3, 1, 2, 0 }, Counts(5));
+        Assert.True(packs[9].IsBoss && !packs[8].IsBoss);
+        Assert.Equal(new[] { 0, 0, 0, 0, 2 }, Counts(9));
+
+        play.Do("press " + Ui + "Btn_Skip").Wait(0.5f);
+        Assert.True(play.Get<BossBar>(Ui + "BossBar").Visible);
+        Assert.Equal("第 5 波   剩余敌人： 1", WaveText(play));
+    }
 }
