@@ -65,7 +65,7 @@ public static partial class Scenes
             .Values("team", Team.Enemy));
 
         Ammo("Bullet", MovePattern.Ammo, "speed", 600f, "lifeTime", 3f);
-        Ammo("Missile", MovePattern.Missile, "speed", 300f, "rotateSpeed", 8f, "lifeTime", 5f, "explosive", true);
+        Ammo("Missile", MovePattern.Missile, "speed", 300f, "rotateSpeed", 30f, "lifeTime", 5f, "explosive", true);
         Ammo("Shell", MovePattern.Direct, "speed", 500f, "lifeTime", 2f, "explosive", true, "triggerByCollision", true);
         Ammo("Laser", MovePattern.Laser, "lifeTime", 2f, "hp", 10f);
         Ammo("HealLaser", MovePattern.Laser, "lifeTime", 1f, "hp", 10f);
