@@ -86,8 +86,11 @@ public static partial class Scenes
 
     public static CollisionShape2D Circle(float radius) => N<CollisionShape2D>("Col", "Shape", new CircleShape2D { Radius = radius });
 
+    /// <summary>
+    /// A range circle; its fade runs in build mode, while the tree is paused.
+    /// </summary>
     public static CircleLine RangeLine(string name = "Circle") =>
-        N<CircleLine>(name, "circleResolusion", 32, "useGlobalCenter", false).With(N<Tween>("Tween"));
+        N<CircleLine>(name, "circleResolusion", 32, "useGlobalCenter", false).With(N<Tween>("Tween", "PauseMode", Node.PauseModeEnum.Process));
 
     private static ParticleEffect Particles(string path) =>
         N<ParticleEffect>("Effect", "packedScenePath", path, "selfDestruction", true, "playOnAwake", true, "Lifetime", 0.5f);
