@@ -26,7 +26,7 @@ public class Buff : Node2D
         switch (type)
         {
             case BuffType.SpeedP:
-                _Owner.speed += _Temps[0];
+                _Owner.speed -= _Temps[0];
                 break;
             case BuffType.FireCoolDownP:
                 for (int i = 0; i < turrets.Count; i++)

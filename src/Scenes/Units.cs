@@ -36,7 +36,7 @@ public static partial class Scenes
             N<ShieldSpriteChanger>("Full", "spritePath", "../../Sprite", "targetImage", Tex("Shield"), "min", 0.5f, "max", 1f),
             N<ShieldSpriteChanger>("Drained", "spritePath", "../../Sprite", "targetImage", Tex("Res"), "drain", true))));
         R("Hive", () => Unit("Hive", "无人机巢", "放出无人机攻击敌人", 200, 28, 0, Building(1, 1), N<DroneHive>("DroneHive",
-            "range", 4f, "cd", 3f, "initialCount", 2, "maxCount", 4, "orbitRadius", 60f, "drone", S(UnitPath("Drone"))).With(
+            "range", 4f, "cd", 2f, "initialCount", 2, "maxCount", 4, "orbitRadius", 60f, "drone", S(UnitPath("Drone"))).With(
             N<Detector>("Detector", "CollisionLayer", 0).With(N<CollisionShape2D>("Col")), RangeLine(), N<Tween>("Tween"))));
         R("Drone", () => Unit("Drone", "无人机", "", 20, 12, 200, Ship(false).With(N<Drone>("Drone")), Turret("Bullet", 2, 2, 0.5f)));
         R("Booster", () => Unit("Booster", "增幅塔", "提升范围内友军的伤害", 200, 28, 0, Building(1, 1), N<AreaBuffGiver>("AreaBuffGiver",
