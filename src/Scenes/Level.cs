@@ -123,7 +123,7 @@ public static partial class Scenes
         else
         {
             level.With(N<NormalTipper>("NormalTipper", "id", "welcome", "tip", "敌人将从四面八方来袭"),
-                N<TimeTipper>("TimeTipper", "id", "skip", "tip", "可以点击跳过按钮提前开始下一波", "waitTime", 10f),
+                N<TimeTipper>("TimeTipper", "id", "skip", "tip", "可以点击跳过按钮提前开始下一波", "waitTime", 3f),
                 N<CreditTipper>("CreditTipper", "id", "credit", "tip", "资源充足时多建造炮塔", "creditBeyond", 300),
                 N<ProgressTipper>("ProgressTipper", "id", "firstMG", "tip", "点击炮塔可以查看信息和升级", "progressKey", "MG", "targetValue", 1));
         }
@@ -163,7 +163,7 @@ public static partial class Scenes
 
     private static TipPanel TipPanel()
     {
-        var panel = N<TipPanel>("TipPanel", "RectSize", new Vector2(400, 80)).With(N<HBoxContainer>("H").With(N<Label>("Text")), N<Tween>("Tween"));
+        var panel = N<TipPanel>("TipPanel", "tipLength", 2f, "RectSize", new Vector2(400, 80)).With(N<HBoxContainer>("H").With(N<Label>("Text")), N<Tween>("Tween"));
         panel.AddStyleboxOverride("panel", new StyleBoxFlat { ContentMarginTop = 8, ContentMarginBottom = 8 });
         return panel;
     }
