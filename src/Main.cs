@@ -163,10 +163,9 @@ public class Start
             {
                 sb.Append(" hidden");
             }
-            var text = (n as Label)?.Text ?? (n as Button)?.Text;
-            if (!string.IsNullOrEmpty(text))
+            if (n is Label l && l.Text != "")
             {
-                sb.Append(" text=\"").Append(text.Replace("\n", "\\n")).Append('"');
+                sb.Append(" text=\"").Append(l.Text.Replace("\n", "\\n")).Append('"');
             }
             if (n is Godot.Range r)
             {

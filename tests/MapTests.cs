@@ -103,7 +103,7 @@ public class MapTests
             const string info = "Research/UI/Panel/Content/H/";
             var research = play.Get<TextureButton>(info + "Btn/Btn_Research");
 
-            play.Tap("Research/Tree/Solar/Miner/Factory");
+            play.Tap("Research/Tree/Solar/Miner/Factory").Wait(0.3f);
             Assert.Equal("工厂", play.Get<Label>(info + "Text/Title").Text);
             Assert.Equal("需要研究前置技术", play.Get<Label>(info + "Text/Scroll/Desc").Text);
             Assert.Equal("研究点\n15", play.Get<Label>(info + "Btn/Price").Text);
@@ -121,6 +121,12 @@ public class MapTests
             Assert.Equal("已研究", play.Get<Label>(info + "Btn/Price").Text);
             Assert.Equal(ResearchState.Available, play.Get<ResearchNode>("Research/Tree/MG/MG2").state);
             Assert.Equal(5, GlobalData.MiniumResearchCost);
+
+            // Dragging the tree moves its camera and hides the panel.
+            Assert.Equal(480, play.Get<Control>("Research/UI/Panel").RectPosition.y);
+            play.Do("touch 0 600 300", "move 0 500 300", "release 0 500 300").Wait(0.3f);
+            Assert.Equal(720, play.Get<Control>("Research/UI/Panel").RectPosition.y);
+            Assert.Equal(play.Get<ResearchNode>("Research/Tree/MG/Laser").GlobalPosition.x + 100, play.Get<Camera2D>("Research/Cam").Position.x, 2);
 
             play.Do("press Research/UI/Back").Wait(0.5f);
             Assert.Equal("PlanetSystem", play.Scene.Name);

@@ -91,7 +91,7 @@ public static partial class Scenes
             ResearchNode("Solar", "太阳能板", "基础资源建筑", 0, new Vector2(200, 0),
                 ResearchNode("Miner", "采矿机", "解锁采矿机", 10, new Vector2(0, 200),
                     ResearchNode("Factory", "工厂", "解锁工厂，可以制造舰船", 15, new Vector2(0, 200)))));
-        return N<Node2D>("Research").With(N<Camera2D>("Cam", "Current", true), tree,
+        return N<Node2D>("Research").With(N<FollowCamera>("Cam", "Current", true), tree,
             N<CanvasLayer>("UI").With(panel, N<MoneyPanel>("Money"), N<ChangeSceneButton>("Back", "scene", "@last", "delay", 0.3f)),
             N<MusicPlayer>("Music", "Key", "Map"));
     }

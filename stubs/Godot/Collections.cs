@@ -41,11 +41,7 @@ namespace Godot.Collections
 
         public void Add(object item) => items.Add(item);
         public bool Contains(object item) => items.Contains(item);
-        public bool Remove(object item) => items.Remove(item);
-        public void Clear() => items.Clear();
-        public int IndexOf(object item) => items.IndexOf(item);
         public object[] ToArray() => items.ToArray();
-        public Array Duplicate(bool deep = false) => new Array(items);
         public IEnumerator<object> GetEnumerator() => items.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
@@ -79,9 +75,7 @@ namespace Godot.Collections
 
         public void Add(T item) => items.Add(item);
         public bool Contains(T item) => items.Contains(item);
-        public bool Remove(T item) => items.Remove(item);
         public void Clear() => items.Clear();
-        public int IndexOf(T item) => items.IndexOf(item);
         public Array<T> Duplicate(bool deep = false) => new Array<T>(items);
         public IEnumerator<T> GetEnumerator() => items.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
@@ -99,13 +93,8 @@ namespace Godot.Collections
             set => items[key] = value;
         }
 
-        public ICollection<object> Keys => items.Keys;
-        public ICollection<object> Values => items.Values;
-
         public void Add(object key, object value) => items.Add(key, value);
         public bool ContainsKey(object key) => items.ContainsKey(key);
-        public bool Remove(object key) => items.Remove(key);
-        public void Clear() => items.Clear();
         public IEnumerable<KeyValuePair<object, object>> Pairs() => items;
         public IEnumerator<KeyValuePair<object, object>> GetEnumerator() => items.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
@@ -133,12 +122,8 @@ namespace Godot.Collections
             set => items[key] = value;
         }
 
-        public ICollection<TKey> Keys => items.Keys;
-        public ICollection<TValue> Values => items.Values;
-
         public void Add(TKey key, TValue value) => items.Add(key, value);
         public bool ContainsKey(TKey key) => items.ContainsKey(key);
-        public bool Remove(TKey key) => items.Remove(key);
         public void Clear() => items.Clear();
         public IEnumerable<KeyValuePair<object, object>> Pairs() => items.Select(kv => new KeyValuePair<object, object>(kv.Key, kv.Value));
         public IEnumerator<KeyValuePair<TKey, TValue>> GetEnumerator() => items.GetEnumerator();

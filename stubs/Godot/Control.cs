@@ -42,8 +42,6 @@ namespace Godot
     {
         public float ContentMarginTop { get; set; }
         public float ContentMarginBottom { get; set; }
-        public float ContentMarginLeft { get; set; }
-        public float ContentMarginRight { get; set; }
     }
 
     public class StyleBoxFlat : StyleBox
@@ -57,17 +55,13 @@ namespace Godot
     public class MarginContainer : Container { }
     public class PanelContainer : Container { }
     public class GridContainer : Container { }
-    public class Panel : Control { }
 
     public class ScrollContainer : Container
     {
         public int ScrollVertical { get; set; }
     }
 
-    public class ColorRect : Control
-    {
-        public Color Color { get; set; } = Colors.White;
-    }
+    public class ColorRect : Control { }
 
     public class TextureRect : Control
     {
@@ -137,9 +131,4 @@ namespace Godot
     }
 
     public class TextureButton : BaseButton { }
-
-    public class Button : BaseButton
-    {
-        public string Text { get; set; } = "";
-    }
 }

@@ -65,7 +65,6 @@ namespace Godot
         }
 
         public string GetAsText(bool skipCr = false) => skipCr ? content.Replace("\r", "") : content;
-        public void StoreString(string s) => written?.Append(s);
         public void StoreLine(string s) => written?.Append(s).Append('\n');
     }
 
@@ -99,8 +98,6 @@ namespace Godot
             else
                 values[i] = (section, key, value);
         }
-
-        public bool HasSectionKey(string section, string key) => values.Any(v => v.section == section && v.key == key);
 
         public Error Save(string p)
         {
@@ -272,10 +269,6 @@ namespace Godot
     {
         public static bool EditorHint => false;
         public static int TargetFps { get; set; }
-        internal static SceneTree MainLoop { get; set; }
-
-        public static SceneTree GetMainLoop() => MainLoop;
-
         /// <summary>Runs script code; an exception is printed and the engine goes on, as Godot does.</summary>
         internal static void Guard(Action a)
         {
@@ -297,7 +290,6 @@ namespace Godot
     public static class OS
     {
         public static bool RequestPermissions() => true;
-        public static string GetUserDataDir() => ProjectSettings.UserDir;
     }
 
     public static class AudioServer
@@ -315,13 +307,10 @@ namespace Godot
         public static void Print(params object[] what) => Console.WriteLine(string.Concat(what));
         public static void PrintErr(params object[] what) => Console.Error.WriteLine(string.Concat(what));
         public static void PushWarning(string message) => Console.Error.WriteLine("WARNING: " + message);
-        public static void PushError(string message) => Console.Error.WriteLine("ERROR: " + message);
         public static void Randomize() => random = new Random();
-        public static void Seed(ulong seed) => random = new Random((int)seed);
         public static float Randf() => (float)random.NextDouble();
         public static uint Randi() => (uint)random.NextInt64(0, uint.MaxValue + 1L);
         public static float Linear2Db(float linear) => (float)(Math.Log10(linear) * 20);
-        public static float Db2Linear(float db) => (float)Math.Pow(10, db / 20);
     }
 
     /// <summary>Smooth fractal gradient noise in [-1, 1], summed over octaves.</summary>

@@ -28,9 +28,7 @@ namespace Godot
         public float Dot(Vector2 b) => x * b.x + y * b.y;
         public float Cross(Vector2 b) => x * b.y - y * b.x;
         public float AngleTo(Vector2 to) => Mathf.Atan2(Cross(to), Dot(to));
-        public float DistanceTo(Vector2 to) => (to - this).Length();
         public Vector2 Floor() => new Vector2(Mathf.Floor(x), Mathf.Floor(y));
-        public Vector2 Abs() => new Vector2(Math.Abs(x), Math.Abs(y));
 
         public Vector2 Normalized()
         {
@@ -124,7 +122,6 @@ namespace Godot
     public static class Colors
     {
         public static Color White => new Color(1, 1, 1);
-        public static Color Black => new Color(0, 0, 0);
         public static Color Red => new Color(1, 0, 0);
         public static Color Yellow => new Color(1, 1, 0);
         public static Color Orange => new Color(1, 0.65f, 0);
@@ -139,9 +136,7 @@ namespace Godot
         public static float Abs(float s) => Math.Abs(s);
         public static int Abs(int s) => Math.Abs(s);
         public static float Max(float a, float b) => Math.Max(a, b);
-        public static int Max(int a, int b) => Math.Max(a, b);
         public static float Min(float a, float b) => Math.Min(a, b);
-        public static int Min(int a, int b) => Math.Min(a, b);
         public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
         public static int Clamp(int v, int min, int max) => v < min ? min : v > max ? max : v;
         public static float Lerp(float from, float to, float weight) => from + (to - from) * weight;
@@ -157,7 +152,6 @@ namespace Godot
         public static int FloorToInt(float s) => (int)Math.Floor(s);
         public static int CeilToInt(float s) => (int)Math.Ceiling(s);
         public static float Deg2Rad(float deg) => deg * Pi / 180f;
-        public static float Rad2Deg(float rad) => rad * 180f / Pi;
         public static bool IsEqualApprox(float a, float b) => Math.Abs(a - b) < 0.00001f * Math.Max(1, Math.Abs(a));
         public static bool IsEqualApprox(float a, float b, float tolerance) => Math.Abs(a - b) < tolerance;
 

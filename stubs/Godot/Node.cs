@@ -56,7 +56,6 @@ namespace Godot
         public T GetParent<T>() where T : class => (T)(object)parent;
         public T GetParentOrNull<T>() where T : class => parent as T;
         public int GetChildCount() => children.Count;
-        public Node GetChild(int idx) => children[idx];
         public Godot.Collections.Array GetChildren() => new Godot.Collections.Array(children.Cast<object>());
         internal IReadOnlyList<Node> Children => children;
 
@@ -206,7 +205,6 @@ namespace Godot
         // ---- groups and processing ----
 
         public void AddToGroup(string group) => groups.Add(group);
-        public void RemoveFromGroup(string group) => groups.Remove(group);
         public bool IsInGroup(string group) => groups.Contains(group);
 
         public void SetProcess(bool enable) => processing = enable;

@@ -11,9 +11,6 @@ namespace Godot
         public Color Modulate { get; set; } = Colors.White;
         public Color SelfModulate { get; set; } = Colors.White;
 
-        public void Show() => Visible = true;
-        public void Hide() => Visible = false;
-
         public bool IsVisibleInTree()
         {
             for (Node n = this; n is CanvasItem c; n = n.GetParent())
@@ -30,7 +27,6 @@ namespace Godot
 
         public virtual void _Draw() { }
         public void DrawCircle(Vector2 position, float radius, Color color) { }
-        public void Update() { }
     }
 
     public class Node2D : CanvasItem
@@ -88,7 +84,6 @@ namespace Godot
     {
         public bool Emitting { get; set; } = true;
         public float Lifetime { get; set; } = 1;
-        public bool OneShot { get; set; }
 
         public void Restart() => Emitting = true;
     }
@@ -96,7 +91,6 @@ namespace Godot
     public class Line2D : Node2D
     {
         public Vector2[] Points { get; set; } = new Vector2[0];
-        public float Width { get; set; } = 10;
 
         public void SetPointPosition(int i, Vector2 position)
         {
@@ -104,8 +98,6 @@ namespace Godot
             copy[i] = position;
             Points = copy;
         }
-
-        public int GetPointCount() => Points.Length;
     }
 
     public class Camera2D : Node2D
@@ -265,8 +257,6 @@ namespace Godot
     {
         private readonly SortedDictionary<(int, int), int> cells = new SortedDictionary<(int, int), int>();
 
-        public Vector2 CellSize { get; set; } = new Vector2(64, 64);
-
         public void SetCell(int x, int y, int tile)
         {
             if (tile < 0)
@@ -274,8 +264,6 @@ namespace Godot
             else
                 cells[(x, y)] = tile;
         }
-
-        public int GetCell(int x, int y) => cells.TryGetValue((x, y), out var t) ? t : -1;
 
         public Godot.Collections.Array GetUsedCellsById(int id) =>
             new Godot.Collections.Array(cells.Where(c => c.Value == id).Select(c => (object)new Vector2(c.Key.Item1, c.Key.Item2)));

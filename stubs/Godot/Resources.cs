@@ -27,13 +27,6 @@ namespace Godot
     {
         private readonly List<Vector2> points = new List<Vector2>();
 
-        public int AddPoint(Vector2 position)
-        {
-            points.Add(position);
-            points.Sort((a, b) => a.x.CompareTo(b.x));
-            return points.IndexOf(position);
-        }
-
         public float Interpolate(float offset)
         {
             if (points.Count == 0)
@@ -83,8 +76,6 @@ namespace Godot
             cache[path] = new PackedScene(builder) { ResourcePath = path };
         }
 
-        public static bool Exists(string path) => cache.ContainsKey(path) || System.IO.File.Exists(ProjectSettings.GlobalizePath(path));
-
         /// <summary>One object per path: a registered scene, or a texture for an image file.</summary>
         public static Resource Load(string path, string typeHint = "", bool noCache = false)
         {
@@ -115,6 +106,5 @@ namespace Godot
         public int Index { get; set; }
         public Vector2 Position { get; set; }
         public Vector2 Relative { get; set; }
-        public Vector2 Speed { get; set; }
     }
 }

@@ -44,7 +44,6 @@ namespace Godot
         /// <summary>Makes the tree and installs its synchronization context on the calling thread.</summary>
         public SceneTree()
         {
-            Engine.MainLoop = this;
             lock (deferred)
                 deferred.Clear();
             deleteQueue.Clear();

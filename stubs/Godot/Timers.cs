@@ -28,8 +28,6 @@ namespace Godot
             TimeLeft = 0;
         }
 
-        public bool IsStopped() => stopped;
-
         internal override void InternalProcess(float delta)
         {
             if (stopped || Paused)
@@ -106,8 +104,6 @@ namespace Godot
             return true;
         }
 
-        public bool RemoveAll() => StopAll();
-
         public bool IsActive() => active && steps.Any(s => !s.Done);
 
         internal override void InternalProcess(float delta)
@@ -183,8 +179,6 @@ namespace Godot
         {
             CurrentAnimation = "";
         }
-
-        public bool IsPlaying() => CurrentAnimation != "";
     }
 
     /// <summary>Music: it plays until stopped.</summary>
@@ -202,10 +196,8 @@ namespace Godot
     public class AudioStreamPlayer2D : Node2D
     {
         public bool Playing { get; private set; }
-        public float VolumeDb { get; set; }
 
         public void Play(float fromPosition = 0) => Playing = true;
-        public void Stop() => Playing = false;
 
         internal override void InternalProcess(float delta)
         {
