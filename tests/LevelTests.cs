@@ -11,7 +11,7 @@ public class LevelTests
         play.Get<Node>("Level/HTileMap").GetChildren().OfType<Unit>().Where(u => u.team == Team.Enemy && !u.IsBuilding).ToArray();
 
     /// <summary>Starts the current wave at once, lets it spawn and destroys it.</summary>
-    public static void ClearWave(Play play)
+    internal static void ClearWave(Play play)
     {
         play.Do("press " + Ui + "Btn_Skip");
         var spawner = Game.EnemySpawner;

@@ -25,10 +25,12 @@ public static partial class Scenes
             Turret("Bullet", 10, 4, 0.2f, "ammoCount", 2, "side", ShootSide.Alternate, "extraAccuracy", 0.5f)));
         R("Laser", () => Unit("Laser", "激光塔", "持续灼烧目标", 150, 28, 0, Building(1, 1),
             Turret("Laser", 20, 5, 2, "isLaser", true, "priority", TargetPriority.LeastHP)));
-        R("Solar", () => Unit("Solar", "太阳能板", "定时产出资源", 100, 28, 0, Building(1, 1), Gainer(5, 10)));
+        R("Solar", () => Unit("Solar", "太阳能板", "定时产出资源", 100, 28, 0, Building(1, 1), Gainer(5, 10),
+            N<Rotater>("Panel", "type", RotateType.Idle, "interval", 3f)));
         R("Miner", () => Unit("Miner", "采矿机", "只能建在矿上", 120, 28, 0, Building(1, 1), Gainer(4, 20)));
         R("Factory", () => Unit("Factory", "工厂", "可以制造舰船", 300, 56, 0, Building(2, 2),
-            N<EntryAdder>("EntryAdder", "_Category", "Unit", "id", "Factory", "entries", A(S(EntryPath("Fighter"))))));
+            N<EntryAdder>("EntryAdder", "_Category", "Unit", "id", "Factory", "entries", A(S(EntryPath("Fighter")))),
+            N<Rotater>("Dish", "type", RotateType.AssemblePoint)));
         R("ShieldGen", () => Unit("ShieldGen", "护盾发生器", "为范围内友军抵挡伤害", 200, 28, 0, Building(1, 1), N<Shield>("Shield",
             "maxShield", 100f, "shieldRechargeRate", 5f, "range", 3f, "animationLength", 0.3f).With(
             N<Sprite>("Sprite"), N<Detector>("Detector", "CollisionLayer", 0).With(N<CollisionShape2D>("Col")), N<Tween>("Tween"),
@@ -137,7 +139,7 @@ public static partial class Scenes
                 return ammo.With(N<Line2D>("Line", "Points", new Vector2[2]).With(N<LaserEffect>("Tween", "type", LaserEffect.AnimateType.Fade,
                     "deltaTime", 0.1f, "val1", 0f, "val2", 1f)), N<ParticleEffect>("Effect"));
             }
-            ammo.With(N<Area2D>("BodyArea", "CollisionLayer", AmmoLayer).With(Circle(6)));
+            ammo.With(N<Area2D>("BodyArea", "CollisionLayer", AmmoLayer).With(Circle(6)), N<Trail>("Trail", "maxCount", 10));
             return (bool)ammo.Get("explosive") ? ammo.With(N<Area2D>("Area", "CollisionLayer", 0).With(Circle(48))) : ammo;
         });
     }
