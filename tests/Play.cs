@@ -23,7 +23,7 @@ public sealed class Play : IDisposable
         .Where(t => !t.ContainsGenericParameters)
         .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
         .Where(f => !f.IsLiteral && !f.IsInitOnly)
-        .Select(f => (f, f.GetValue(null)))
+        .Select(f => (f, f.GetValue(null) is Array a ? a.Clone() : f.GetValue(null)))
         .ToArray();
 
     public Play(string userDir = null)
