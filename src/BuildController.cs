@@ -192,6 +192,8 @@ public class BuildController : Node2D
 		// Must be detached from the shadow parent before reparenting, or AddChild would fail.
 		shadowParent.RemoveChild(preBuilding);
 		map.AddChild(preBuilding);
+		// Leaving the shadow took it off the player's buildings, and _Ready does not run again.
+		Game.Player.AddBuilding(preBuilding);
 		preBuilding.Init(shadowParent.GlobalPosition, Team.Player, 0);
 		preBuilding.Enable();
 		preBuilding.HideRange();

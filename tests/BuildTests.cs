@@ -179,9 +179,11 @@ public class BuildTests
         Assert.True((fighter.Position - new Vector2(300, 300)).Length() < 100);
 
         // A tap on an enemy building sets every building's target.
+        var built = Build(play.Do("press Level/GameUI/RightPanel/VBox/Group/Build"), "MG", new Vector2(224, 160));
         var outpost = play.Get<Unit>("Level/HTileMap/Outpost");
         play.Tap(outpost.Position);
         Assert.Same(outpost, upgraded.Turrets[0].GetTarget());
+        Assert.Same(outpost, built.Turrets[0].GetTarget());
         Assert.Equal("前哨站", play.Get<Label>(panel + "Name").Text);
         Assert.False(play.Get<TextureButton>(panel + "Btn_Destory").Visible);
 
