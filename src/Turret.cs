@@ -388,6 +388,11 @@ public class Turret : RangedUnitComponent
     public void SetTarget(Unit u)
     {
         target = u;
+        // As in OnTargetIn, so that the turret looks again once this target is destroyed.
+        if (!u.IsConnected("Destroyed", this, "OnTargetDestroyed"))
+        {
+            u.Connect("Destroyed", this, "OnTargetDestroyed", new Godot.Collections.Array { u });
+        }
     }
 
     private Vector2 GetDirection()
