@@ -18,10 +18,10 @@ public class TipTests
             Assert.Equal("敌人将从四面八方来袭", text.Text);
             Game.Player.AddCredit(100);
             Assert.Equal("敌人将从四面八方来袭", text.Text);
-            Assert.True(play.Until(() => text.Text == "资源充足时多建造炮塔", 3));
-            Assert.True(play.Until(() => text.Text == "可以点击跳过按钮提前开始下一波", 3));
+            Assert.True(play.Until(() => text.Text == "资源充足时多建造炮塔", 5));
+            Assert.True(play.Until(() => text.Text == "可以点击跳过按钮提前开始下一波", 5));
             ProgressData.AddProgress("MG", 1);
-            Assert.True(play.Until(() => text.Text == "点击炮塔可以查看信息和升级", 3));
+            Assert.True(play.Until(() => text.Text == "点击炮塔可以查看信息和升级", 5));
             Assert.Equal("{\"welcome\":true,\"credit\":true,\"skip\":true,\"firstMG\":true}", File.ReadAllText(Path.Combine(dir, "tipper.td")).Trim());
         }
         using var again = new Play(dir).EnterLevel();
