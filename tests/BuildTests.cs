@@ -186,6 +186,9 @@ public class BuildTests
         Assert.Same(outpost, built.Turrets[0].GetTarget());
         Assert.Equal("前哨站", play.Get<Label>(panel + "Name").Text);
         Assert.False(play.Get<TextureButton>(panel + "Btn_Destory").Visible);
+        outpost.TakeDamage(100000, 0, DamageType.Laser);
+        play.Wait(0.05f);
+        Assert.Null(built.Turrets[0].GetTarget());
 
         // Selling the factory takes its ship off the menu.
         play.Tap(factory.Position).Do("press " + panel + "Btn_Destory").Wait(0.05f);
