@@ -23,27 +23,10 @@ namespace Godot
     {
     }
 
+    /// <summary>No scene gives a curve its points, so it is the empty curve.</summary>
     public class Curve : Resource
     {
-        private readonly List<Vector2> points = new List<Vector2>();
-
-        public float Interpolate(float offset)
-        {
-            if (points.Count == 0)
-                return 0;
-            if (offset <= points[0].x)
-                return points[0].y;
-            for (int i = 1; i < points.Count; i++)
-            {
-                if (offset <= points[i].x)
-                {
-                    var a = points[i - 1];
-                    var b = points[i];
-                    return Mathf.Lerp(a.y, b.y, (offset - a.x) / (b.x - a.x));
-                }
-            }
-            return points[points.Count - 1].y;
-        }
+        public float Interpolate(float offset) => 0;
     }
 
     public class PackedScene : Resource
