@@ -1,5 +1,5 @@
 // Stand-in for the Godot 3 engine's C# API: Godot.Collections.Array and Dictionary, plain and typed.
-// A typed collection built from a plain one converts its values (float to int or to an enum).
+// A typed dictionary built from a plain one converts its values (float to int or to an enum).
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -58,11 +58,6 @@ namespace Godot.Collections
         public Array(IEnumerable<T> collection)
         {
             items = new List<T>(collection);
-        }
-
-        public Array(Array array)
-        {
-            items = array.Select(v => (T)Object.Convert(v, typeof(T))).ToList();
         }
 
         public int Count => items.Count;

@@ -329,10 +329,6 @@ namespace Godot
                 return Enum.ToObject(type, System.Convert.ToInt64(value, CultureInfo.InvariantCulture));
             if (value is IConvertible && typeof(IConvertible).IsAssignableFrom(type))
                 return System.Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
-            if (value is Godot.Collections.Array arr && type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Godot.Collections.Array<>))
-                return Activator.CreateInstance(type, arr);
-            if (value is Godot.Collections.Dictionary dict && type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Godot.Collections.Dictionary<,>))
-                return Activator.CreateInstance(type, dict);
             return value;
         }
     }
