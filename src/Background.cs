@@ -7,7 +7,7 @@ public class Background : ParallaxBackground
 	private float duration = .2f;
 
 	[Export]
-	private Color darkModulate = new Color(30f, 30f, 30f, 1f);
+	private Color darkModulate = Color.Color8(30, 30, 30);
 
 	private List<ParallaxLayer> layers = new List<ParallaxLayer>();
 

@@ -20,10 +20,6 @@ public class EntryAdder : UnitComponent
 
     public override void _Ready()
     {
-        if (!Game.IsValid())
-        {
-            return;
-        }
         base._Ready();
     }
 

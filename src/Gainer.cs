@@ -17,6 +17,7 @@ public class Gainer : UnitComponent
     {
         if (!Game.IsValid())
         {
+            base._Ready();
             return;
         }
         // For units of any other team the timer is never set up and _Ready of the base class is

@@ -124,9 +124,10 @@ public class Start
                     return "no slider at " + a[1] + "\n";
                 }
                 s.EmitSignal("drag_started");
+                var before = s.Value;
                 s.Value = double.Parse(a[2], CultureInfo.InvariantCulture);
                 Tree.Idle(FrameTime);
-                s.EmitSignal("drag_ended", true);
+                s.EmitSignal("drag_ended", s.Value != before);
                 break;
             case "wait":
                 for (int i = 0; i < Math.Round(F(1) / FrameTime); i++)

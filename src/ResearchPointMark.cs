@@ -31,6 +31,7 @@ public class ResearchPointMark : SelectableArea
     {
         base.Select();
         GlobalData.ResearchPoint += amount;
+        GlobalData.Save();
         // Picks a random description; an empty list here would throw a divide by zero.
         TipPanel.MakeText(descriptions[(int)(GD.Randi() % descriptions.Count)] + "\n研究点数+" + amount.ToString());
         PlayClickedEff();

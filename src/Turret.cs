@@ -160,7 +160,7 @@ public class Turret : RangedUnitComponent
         {
             Rotate(Mathf.Deg2Rad(rotateSpeed) * delta * Mathf.Sign(GetDirection().AngleTo(tragetDirection)));
         }
-        if (isLaser && Godot.Object.IsInstanceValid(laser))
+        if (isLaser && Godot.Object.IsInstanceValid(laser) && laser.Turret == this)
         {
             readyToFire = Godot.Object.IsInstanceValid(target) && (!requireAim || Mathf.Abs(GetDirection().AngleTo(tragetDirection)) <= Mathf.Deg2Rad(2));
 
@@ -387,6 +387,10 @@ public class Turret : RangedUnitComponent
 
     public void SetTarget(Unit u)
     {
+        if (!IsAValidTarget(u))
+        {
+            return;
+        }
         target = u;
         // As in OnTargetIn, so that the turret looks again once this target is destroyed.
         if (!u.IsConnected("Destroyed", this, "OnTargetDestroyed"))

@@ -103,7 +103,7 @@ public class BuildTests
 
         play.Do("press Level/GameUI/Btn_BuildMode").Wait(0.3f);
         Assert.True(Game.Instance.IsBuildMode && play.Start.Tree.Paused);
-        Assert.Equal(new Color(30, 30, 30), play.Get<ParallaxLayer>("Level/Background/Stars").Modulate);
+        Assert.Equal(Color.Color8(30, 30, 30), play.Get<ParallaxLayer>("Level/Background/Stars").Modulate);
         Assert.Equal(1, play.Get<CircleLine>("Level/HTileMap/Base/Building/Base/Circle").Modulate.a);
         Assert.Equal(1, play.Get<CircleLine>("Level/HTileMap/Outpost/Turret/Range/Display").Modulate.a);
         play.Do("press Level/GameUI/Btn_Pause");
@@ -178,12 +178,13 @@ public class BuildTests
         play.Wait(4);
         Assert.True((fighter.Position - new Vector2(300, 300)).Length() < 100);
 
-        // A tap on an enemy building sets every building's target.
+        // A tap on an enemy building sets every building's target, but the Base's healer's.
         var built = Build(play.Do("press Level/GameUI/RightPanel/VBox/Group/Build"), "MG", new Vector2(224, 160));
         var outpost = play.Get<Unit>("Level/HTileMap/Outpost");
         play.Tap(outpost.Position);
         Assert.Same(outpost, upgraded.Turrets[0].GetTarget());
         Assert.Same(outpost, built.Turrets[0].GetTarget());
+        Assert.NotSame(outpost, Base.Unit.Turrets[0].GetTarget());
         Assert.Equal("前哨站", play.Get<Label>(panel + "Name").Text);
         Assert.False(play.Get<TextureButton>(panel + "Btn_Destory").Visible);
         outpost.TakeDamage(100000, 0, DamageType.Laser);

@@ -67,7 +67,14 @@ public class CombatTests
         turret.minAngle = turret.maxAngle = 0;
         turret.GlobalRotation = Mathf.Pi / 2;
         Assert.Equal(10, Fire(play, turret, "Shell", 10, DamageDecreaseMode.None, 0, target, close), 3);
-        // A laser burns for a second before it hurts, then by the second.
+        // A laser burns for a second before it hurts, then by the second, also once its ammo has
+        // come back from a laser turret that has gone idle.
+        var idle = Place("Laser", new Vector2(-448, 320)).Turrets[0];
+        var prey = Place("Scout", new Vector2(-448, 256), "speed", 0f, "maxHP", 100000f);
+        Assert.True(play.Until(() => HTileMap.Instance.GetChildren().OfType<Ammo>().Any(a => a.Turret == idle), 3));
+        var shot = HTileMap.Instance.GetChildren().OfType<Ammo>().Single(a => a.Turret == idle);
+        prey.TakeDamage(1000000, 0, DamageType.Laser);
+        Assert.True(play.Until(() => shot.GetParent() == null, 2));
         Assert.InRange(Fire(play, turret, "Laser", 20, DamageDecreaseMode.None, 0, target), 20, 20.7f);
     }
 
@@ -117,6 +124,7 @@ public class CombatTests
     {
         using var play = new Play().EnterLevel();
         var mg = Place("MG", new Vector2(128, 0));
+        var healthy = Place("MG", new Vector2(-128, 0));
         play.Wait(0.1f);
         mg.TakeDamage(50, 0, DamageType.Laser);
         Assert.True(play.Until(() => mg.HP > 100, 3));

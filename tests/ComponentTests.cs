@@ -126,5 +126,11 @@ public class ComponentTests
         Assert.Equal("增幅塔", play.Get<Label>("UnitInfo/Info/Name").Text);
         Assert.Equal(new[] { "耐久 200", "", "范围增益", "目标 友方单位", "伤害 50%", "持续时间 3 s", "冷却时间 2 s", "范围 3格", "" }, Rows());
         Assert.Single(play.Get<Node>("UnitInfo/Anchor").GetChildren());
+
+        // Components that work only in a level still list their data.
+        play.Do("press UnitInfo/Solar").Wait(0.05f);
+        Assert.Equal(new[] { "耐久 100", "", "产能", "资源产量 10", "冷却时间 5 s", "" }, Rows());
+        play.Do("press UnitInfo/Factory").Wait(0.05f);
+        Assert.Equal(new[] { "耐久 300", "", "制造", "战斗机", "" }, Rows());
     }
 }

@@ -17,10 +17,13 @@ public class MapTests
         Assert.False(button.Disabled);
         Assert.Equal(Scenes.Level1, button.scene);
 
-        // Dragging the camera deselects.
+        // Dragging the camera deselects and hides the panel.
         Assert.True(play.Get<LevelMark>("PlanetSystem/Levels/1-1").IsSelected);
-        play.Do("touch 0 600 300", "move 0 640 300", "release 0 640 300");
+        play.Wait(0.35f);
+        Assert.Equal(420, play.Get<Control>("PlanetSystem/UI/LevelInfoPanel").RectPosition.y);
+        play.Do("touch 0 600 300", "move 0 640 300", "release 0 640 300").Wait(0.35f);
         Assert.False(play.Get<LevelMark>("PlanetSystem/Levels/1-1").IsSelected);
+        Assert.Equal(720, play.Get<Control>("PlanetSystem/UI/LevelInfoPanel").RectPosition.y);
 
         // A locked level leaves the panel as it was.
         play.Tap("PlanetSystem/Levels/1-2");
@@ -46,12 +49,18 @@ public class MapTests
         play.Tap("PlanetSystem/Levels/1-1");
         Assert.Equal("已占领", play.Get<Label>(Panel + "Btns/Tip").Text);
         Assert.True(play.Get<ChangeSceneButton>(Panel + "Btns/Btn").Disabled);
+
+        // After a drag has hidden the panel, the next level raises it again.
+        play.Do("touch 0 600 300", "move 0 800 300", "release 0 800 300").Wait(0.35f);
+        play.Tap("PlanetSystem/Levels/1-2").Wait(0.35f);
+        Assert.Equal("无尽防线", play.Get<Label>(Panel + "Text/Title").Text);
+        Assert.Equal(420, play.Get<Control>("PlanetSystem/UI/LevelInfoPanel").RectPosition.y);
     }
 
     [Fact]
     public void MessagesShowOnTheirProgressAndResearchPointsAreCollected()
     {
-        using var play = new Play();
+        var play = new Play();
         var message = play.Get<MessageMark>("PlanetSystem/VictoryMessage");
         Assert.False(message.Visible);
         ProgressData.AddProgress("Msg1-1", 1);
@@ -67,6 +76,11 @@ public class MapTests
         Assert.EndsWith("\n研究点数+1", play.Get<Label>("PlanetSystem/UI/TipPanel/H/Text").Text);
         play.Wait(0.7f);
         Assert.False(play.Get<ResearchPointMark>("PlanetSystem/ResearchPoint").Visible);
+
+        // The point is kept for the next start.
+        play.Dispose();
+        using var again = new Play(play.UserDir);
+        Assert.Equal(1, GlobalData.ResearchPoint);
     }
 
     [Fact]
@@ -120,7 +134,7 @@ public class MapTests
             Assert.Equal(ResearchState.Done, play.Get<ResearchNode>("Research/Tree/MG/Laser").state);
             Assert.Equal("已研究", play.Get<Label>(info + "Btn/Price").Text);
             Assert.Equal(ResearchState.Available, play.Get<ResearchNode>("Research/Tree/MG/MG2").state);
-            Assert.Equal(5, GlobalData.MiniumResearchCost);
+            Assert.Equal(10, GlobalData.MiniumResearchCost);
 
             // Dragging the tree moves its camera and hides the panel.
             Assert.Equal(480, play.Get<Control>("Research/UI/Panel").RectPosition.y);

@@ -71,6 +71,11 @@ public class StartTests
         Assert.Contains("IsBuildButtonAtRightBottom=true", saved);
         Assert.Contains("AutoShowUpdateLog=false", saved);
 
+        // A slide that ends on the value it began with saves nothing.
+        File.Delete(Path.Combine(play.UserDir, "global.td"));
+        play.Do("slide " + settings + "CamSpeed/HBox/Slider 150");
+        Assert.False(File.Exists(Path.Combine(play.UserDir, "global.td")));
+
         GlobalData.ResearchPoint = 30;
         LevelData.SetState("1-1", LevelState.Passed);
         ResearchData.SetState("Laser", true);

@@ -18,6 +18,7 @@ public static partial class Scenes
             N<VBoxContainer>("Text").With(N<Label>("Title"), N<ScrollContainer>("Scroll").With(N<Label>("Desc"))),
             N<VBoxContainer>("Btns").With(N<Label>("Tip"), N<ChangeSceneButton>("Btn", "delay", 0.5f))), N<Tween>("Tween"));
         levels.Connect("LevelSelected", infoPanel, "OnLevelSelected");
+        levels.Connect("Deselected", infoPanel, "Disappear");
 
         var messagePanel = N<MessagePanel>("MessagePanel", "Visible", false, "animateSpeed", 0.2f);
         messagePanel.With(N<VBoxContainer>("VBox").With(N<HBoxContainer>("Title").With(N<Label>("Label")), N<ScrollContainer>("Scroll").With(N<Label>("Content"))),
@@ -87,7 +88,7 @@ public static partial class Scenes
         var tree = N<ResearchTree>("Tree", "panelPath", "../UI/Panel").With(
             ResearchNode("MG", "机枪塔", "基础炮塔", 0, new Vector2(-200, 0),
                 ResearchNode("Laser", "激光塔", "解锁激光塔", 10, new Vector2(-100, 200)),
-                ResearchNode("MG2", "双管机枪", "机枪塔可以升级为双管机枪塔", 5, new Vector2(100, 200))),
+                ResearchNode("MG2", "双管机枪", "机枪塔可以升级为双管机枪塔", 10, new Vector2(100, 200))),
             ResearchNode("Solar", "太阳能板", "基础资源建筑", 0, new Vector2(200, 0),
                 ResearchNode("Miner", "采矿机", "解锁采矿机", 10, new Vector2(0, 200),
                     ResearchNode("Factory", "工厂", "解锁工厂，可以制造舰船", 15, new Vector2(0, 200)))));

@@ -18,7 +18,7 @@ public static partial class Scenes
     private static void RegisterUnits()
     {
         R("Base", () => Unit("Base", "基地", "核心设施", 1000, 56, 0, Building(2, 2).With(N<Base>("Base", "MaxBuildRange", 6f).With(RangeLine())),
-            N<SelfRepair>("SelfRepair", "_RepairRate", 2f), Turret("HealLaser", 10, 4, 1, "isHealing", true, "isLaser", true)));
+            N<SelfRepair>("SelfRepair", "_RepairRate", 2f), Turret("HealLaser", 10, 4, 1, "isHealing", true, "isLaser", true, "priority", TargetPriority.LeastHP)));
         R("MG", () => Unit("MG", "机枪塔", "快速射击的炮塔", 150, 28, 0, Building(1, 1), Turret("Bullet", 6, 4, 0.3f, "priority", TargetPriority.Nearest))
             .Values("upgradedUnitEntries", A(S(EntryPath("MG2")))));
         R("MG2", () => Unit("MG2", "双管机枪塔", "左右交替射击", 220, 28, 0, Building(1, 1),
@@ -56,7 +56,7 @@ public static partial class Scenes
         R("Scout", () => EnemyShip("Scout", "侦察舰", 40, 80, EnemyAIType.Default, A<int>(), Turret("Bullet", 3, 3, 0.5f)).Values("dodgeRate", 0.1f));
         R("Raider", () => EnemyShip("Raider", "突击舰", 60, 100, EnemyAIType.Assult, A(150),
             Turret("Missile", 8, 4, 1.5f, "decreaseMode", DamageDecreaseMode.SpeedDecrease, "decreaseFactor", 0.02f)));
-        R("Support", () => EnemyShip("Support", "支援舰", 50, 120, EnemyAIType.Support, A(1, 120), Turret("HealLaser", 5, 3, 1, "isHealing", true, "isLaser", true)));
+        R("Support", () => EnemyShip("Support", "支援舰", 50, 120, EnemyAIType.Support, A(1, 120), Turret("HealLaser", 5, 3, 1, "isHealing", true, "isLaser", true, "priority", TargetPriority.LeastHP)));
         R("Surround", () => EnemyShip("Surround", "包围舰", 50, 90, EnemyAIType.Surround, A(300),
             Turret("Shell", 10, 3, 1, "decreaseMode", DamageDecreaseMode.DistanceDecrease, "decreaseFactor", 0.01f, "maxAngle", 5f)));
         R("Boss", () => EnemyShip("Boss", "旗舰", 600, 40, EnemyAIType.Default, A<int>(),

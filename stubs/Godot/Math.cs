@@ -108,6 +108,8 @@ namespace Godot
             a = code.Length >= 8 ? Part(3) : 1;
         }
 
+        public static Color Color8(byte r8, byte g8, byte b8, byte a8 = 255) => new Color(r8 / 255f, g8 / 255f, b8 / 255f, a8 / 255f);
+
         public Color LinearInterpolate(Color c, float t) =>
             new Color(r + (c.r - r) * t, g + (c.g - g) * t, b + (c.b - b) * t, a + (c.a - a) * t);
 
