@@ -74,9 +74,8 @@ public class MapTests
         play.Tap("PlanetSystem/ResearchPoint");
         Assert.Equal(1, GlobalData.ResearchPoint);
         Assert.EndsWith("\n研究点数+1", play.Get<Label>("PlanetSystem/UI/TipPanel/H/Text").Text);
-        // The mark hides after a real-time delay of the burst's 0.5 s; the wait leaves room for a slow machine.
-        play.Wait(1.5f);
-        Assert.False(play.Get<ResearchPointMark>("PlanetSystem/ResearchPoint").Visible);
+        // The mark hides after a real-time delay of the burst's 0.5 s, which a slow machine may give late.
+        Assert.True(play.Until(() => !play.Get<ResearchPointMark>("PlanetSystem/ResearchPoint").Visible, 5));
 
         // The point is kept for the next start.
         play.Dispose();

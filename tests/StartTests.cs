@@ -102,9 +102,10 @@ public class StartTests
             // The update message's progress was added for a version before 9, then counted by its mark.
             Assert.True(first.Get<MessageMark>("PlanetSystem/UpdateMessage").Visible);
             Assert.Equal(0, ProgressData.GetProgress("Msg1-1"));
-            first.Do("press " + Ui + "PolicyPanel/Btn_Agree").Wait(0.6f);
-            Assert.False(first.Get<PolicyPanel>(Ui + "PolicyPanel").Visible);
-            Assert.False(first.Get<UIMask>(Ui + "UIMask").Visible);
+            // Both panels hide after a real-time delay, which a slow machine may give later than its frames.
+            first.Do("press " + Ui + "PolicyPanel/Btn_Agree");
+            Assert.True(first.Until(() => !first.Get<PolicyPanel>(Ui + "PolicyPanel").Visible, 5));
+            Assert.True(first.Until(() => !first.Get<UIMask>(Ui + "UIMask").Visible, 5));
             ProgressData.AddProgress("Levels", 1);
         }
         using var second = new Play(dir);
@@ -131,7 +132,8 @@ public class StartTests
 
         play.Start.Tree.ChangeScene(Scenes.Level1);
         MusicPlayer Current() => play.Get<Node>("MusicManager").GetChildren().OfType<MusicPlayer>().Last();
-        Assert.True(play.Until(() => Current().Key == "Battle" && !Godot.Object.IsInstanceValid(map), 2));
+        // The switch runs on real-time delays and the volume on the tween's frames; either may come last.
+        Assert.True(play.Until(() => Current().Key == "Battle" && !Godot.Object.IsInstanceValid(map) && Current().VolumeDb == 0, 5));
         var battle = Current();
         Assert.Equal("Battle", battle.Key);
         Assert.True(battle.Playing);
