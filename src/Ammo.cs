@@ -22,6 +22,7 @@ public class Ammo : Node2D, IPoolable
     [Export] private bool triggerByCollision;
 
     [Export] private float hp = -1;
+    private float initialHP;
 
     private PackedScene packedScene;
 
@@ -68,6 +69,7 @@ public class Ammo : Node2D, IPoolable
             return;
 
         packedScene = ResourceLoader.Load<PackedScene>(Filename);
+        initialHP = hp;
 
         timer = GetNode<Timer>("Timer");
         timer.OneShot = true;
@@ -109,8 +111,7 @@ public class Ammo : Node2D, IPoolable
         timer.WaitTime = lifeTime;
         timer.Start();
 
-        if (HP == -1)
-            HP = damage;
+        HP = initialHP == -1 ? Mathf.Abs(damage) : initialHP;
         this.damage = damage;
         this.factor = factor;
         this.decreaseMode = decreaseMode;
@@ -123,6 +124,7 @@ public class Ammo : Node2D, IPoolable
         if (pattern == MovePattern.Laser)
         {
             lifeTime = t.cd;
+            timer.Start(lifeTime);
             Position = Vector2.Zero;
             lineEff._Ready();
             laserDuration = 0;
@@ -152,7 +154,7 @@ public class Ammo : Node2D, IPoolable
             }
             Rotate(Mathf.Deg2Rad(r));
 
-            Scale *= t.ammoScale;
+            Scale = Vector2.One * t.ammoScale;
 
             if (decreaseMode == DamageDecreaseMode.DistanceDecrease)
             {
@@ -301,11 +303,11 @@ public class Ammo : Node2D, IPoolable
         {
             if (target.TakeDamage(d, extraAccuracy, isLaser ? DamageType.Laser : DamageType.Normal))
             {
-                CreateDamageText(d, pattern == MovePattern.Laser ? target.GlobalPosition + pos : pos);
+                CreateDamageText(d, pattern == MovePattern.Laser ? target.GlobalPosition + pos : pos, target);
             }
             else
             {
-                CreateDamageText("MISS", pos);
+                CreateDamageText("MISS", pos, target);
             }
         }
         else
@@ -337,11 +339,11 @@ public class Ammo : Node2D, IPoolable
 
             if (u.TakeDamage(d, extraAccuracy, DamageType.Area))
             {
-                CreateDamageText(d, pos);
+                CreateDamageText(d, pos, u);
             }
             else
             {
-                CreateDamageText("MISS", pos);
+                CreateDamageText("MISS", pos, u);
             }
         }
     }
@@ -388,19 +390,19 @@ public class Ammo : Node2D, IPoolable
         }
     }
 
-    private void CreateDamageText(float damage, Vector2 relatedPos)
+    private void CreateDamageText(float damage, Vector2 relatedPos, Unit u)
     {
-        CreateDamageText(Mathf.Abs(Mathf.RoundToInt(damage)).ToString(), relatedPos);
+        CreateDamageText(Mathf.Abs(Mathf.RoundToInt(damage)).ToString(), relatedPos, u);
     }
 
-    private void CreateDamageText(string content, Vector2 relatedPos)
+    private void CreateDamageText(string content, Vector2 relatedPos, Unit u)
     {
         if (!GlobalData.ShowDamageText)
             return;
 
         Pool.Get<DamageText>(damageText)
             .Content(content)
-            .Color(damage > 0 ? target.team == Team.Player ? ColorData.DAMAGE_ON_PLAYER : ColorData.DAMAGE_ON_ENEMY : ColorData.HEAL_ON_PLAYER)
+            .Color(damage > 0 ? u.team == Team.Player ? ColorData.DAMAGE_ON_PLAYER : ColorData.DAMAGE_ON_ENEMY : ColorData.HEAL_ON_PLAYER)
             .Position(relatedPos)
             .Create(Instances.DamageTextParent)
             .Start();

@@ -19,7 +19,7 @@ public class AnimationEffect : AnimationPlayer, IEffect {
     }
 
     public override void _Ready() {
-        if (packedScenePath != "") scene = ResourceLoader.Load<PackedScene>(packedScenePath);
+        if (packedScenePath != "") packedScene = ResourceLoader.Load<PackedScene>(packedScenePath);
     }
 
     public void Start() {

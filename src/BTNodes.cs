@@ -19,16 +19,19 @@ public class BTSequence : BTParent
     {
         mRunnable = (nod, delta) =>
         {
+            int next = 0;
             if (last != null)
             {
                 BTState lastState = last.Run(delta);
+                next = mChildren.IndexOf(last) + 1;
                 if (lastState != BTState.RUNNING)
                 {
                     last = null;
                 }
-                return lastState;
+                if (lastState != BTState.YES)
+                    return lastState;
             }
-            foreach (BTNode c in mChildren)
+            foreach (BTNode c in mChildren.GetRange(next, mChildren.Count - next))
             {
                 var state = c.Run(delta);
                 if (state == BTState.RUNNING)
@@ -54,16 +57,19 @@ public class BTSelector : BTParent
     {
         mRunnable = (node, delta) =>
         {
+            int next = 0;
             if (last != null)
             {
                 var lastState = last.Run(delta);
+                next = mChildren.IndexOf(last) + 1;
                 if (lastState != BTState.RUNNING)
                 {
                     last = null;
                 }
-                return lastState;
+                if (lastState != BTState.NO)
+                    return lastState;
             }
-            foreach (BTNode c in mChildren)
+            foreach (BTNode c in mChildren.GetRange(next, mChildren.Count - next))
             {
                 var state = c.Run(delta);
                 if (state == BTState.RUNNING)

@@ -18,10 +18,12 @@ public class BossBar : TextureProgress
 
 		// Moves a fixed fraction of the remaining gap each frame, so the rate depends on frame
 		// rate.
+		var last = Value;
 		Value = Mathf.Lerp((float)Value, targetVal, animSpeed);
 
-		// Snaps once within 0.001 so the lerp does not run forever.
-		if (Mathf.Abs((float)Value - targetVal) <= 0.001)
+		// Snaps once within 0.001, or once the bar's step rounds the move away, so the lerp does
+		// not run forever.
+		if (Value == last || Mathf.Abs((float)Value - targetVal) <= 0.001)
 		{
 			Value = targetVal;
 			isChanging = false;

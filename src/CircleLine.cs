@@ -30,7 +30,7 @@ public class CircleLine : Line2D {
     public void SetRange(float r) {
         var points = new Vector2[circleResolusion + 1];
         for (int i = 0; i < circleResolusion; i++) {
-            points[i] = Vector2.Left.Rotated(Mathf.Deg2Rad(360 * i / circleResolusion)) * r;
+            points[i] = Vector2.Left.Rotated(Mathf.Deg2Rad(360f * i / circleResolusion)) * r;
         }
         points[circleResolusion] = Vector2.Left * r;
 

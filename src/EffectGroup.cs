@@ -10,6 +10,7 @@ public class EffectGroup : Node2D, IEffect {
     }
 
     public void PoolInit() {
+        Visible = true;
         _Ready();
     }
 

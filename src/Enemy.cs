@@ -13,7 +13,7 @@ public class Enemy:Component2D<Ship>
     /// 参数
     /// </summary>
     [Export]
-    public Godot.Collections.Array<int> arguments;
+    public Godot.Collections.Array<float> arguments;
 
     private Unit unit;
     private BTSelector normalTree;
@@ -95,9 +95,9 @@ public class Enemy:Component2D<Ship>
                 BTLeaf self = n as BTLeaf;
                 float rot = self.Get<float>("rot");
                 // arguments[0] is the orbit step in turns per tick and arguments[1] the orbit
-                // radius, around the first enemy in the list.
+                // radius, around the first other enemy in the list.
                 rot += Mathf.Pi * 2 * arguments[0];
-                Vector2 originPos = EnemyManager.GetAll()[0].GlobalPosition;
+                Vector2 originPos = EnemyManager.GetAll().Find(e => e != unit).GlobalPosition;
                 originPos += Vector2.Right * Mathf.Cos(rot) * (float)arguments[1] + Vector2.Up * Mathf.Sin(rot) * (float)arguments[1];
                 Host.SetDestination(originPos);
                 self.Set("rot", rot);

@@ -166,7 +166,7 @@ public class EnemySpawner : Node
 			shipEnemies.Remove(enemy);
 			EmitEnemyCountSignal();
 
-			if (shipEnemies.Count == 0)
+			if (shipEnemies.Count == 0 && !currentPack.IsSpawning)
 			{
 				if (currentPack.IsBoss)
 				{

@@ -14,6 +14,7 @@ public class FlashWhite : Sprite, IEffect {
     }
 
     public void PoolInit() {
+        Visible = true;
         _Ready();
     }
 
@@ -31,7 +32,7 @@ public class FlashWhite : Sprite, IEffect {
 
     public void Start() {
 		tween.StopAll();
-        tween.InterpolateProperty(this, "modulate:a", 0.3f, 0, duration, Tween.TransitionType.Linear, Tween.EaseType.InOut);
+        tween.InterpolateProperty(this, "modulate:a", maxAlpha, 0, duration, Tween.TransitionType.Linear, Tween.EaseType.InOut);
         tween.Start();
 	}
 }

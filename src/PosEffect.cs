@@ -28,6 +28,7 @@ public class PosEffect : Sprite, IEffect, IPoolable
 
 	public void PoolInit()
 	{
+		Visible = true;
 		_Ready();
 	}
 

@@ -25,6 +25,7 @@ public class RippleEffect : Sprite, IEffect, IPoolable
 
 	public void PoolInit()
 	{
+		Visible = true;
 		_Ready();
 	}
 
@@ -50,7 +51,7 @@ public class RippleEffect : Sprite, IEffect, IPoolable
 	{
 		tween.StopAll();
 		tween.InterpolateProperty(this, "scale", Vector2.Zero, Vector2.One * range / 512f, length, Tween.TransitionType.Sine, Tween.EaseType.InOut);
-		tween.InterpolateProperty(this, "modulate:a", startAlpha = 1f, 0, length, Tween.TransitionType.Sine, Tween.EaseType.InOut);
+		tween.InterpolateProperty(this, "modulate:a", startAlpha, 0, length, Tween.TransitionType.Sine, Tween.EaseType.InOut);
 		tween.Start();
 	}
 }

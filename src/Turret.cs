@@ -312,7 +312,10 @@ public class Turret : RangedUnitComponent
     private void OnTargetDestroyed(Unit u)
     {
         u.Disconnect("Destroyed", this, "OnTargetDestroyed");
-        ResetTarget();
+        if (u == target)
+        {
+            ResetTarget();
+        }
     }
     
     private void ResetTarget()

@@ -119,7 +119,7 @@ public class Unit : Area2D,IDataProvider, IPoolable
     //返回闪避状况
     public bool TakeDamage(float damage, float extraAccuracy = 0, DamageType type = DamageType.Normal)
     {
-        if (HP < 0)
+        if (HP <= 0)
         {
             return false;
         }

@@ -48,9 +48,11 @@ public class UnitHPBar : Component2D<Unit>
             return;
         }
 
-        // Moves 10% of the remaining gap each frame; the snap below ends the easing tail.
+        // Moves 10% of the remaining gap each frame; the snap below ends the easing tail, also
+        // where the bar's step rounds the move away.
+        var last = _Self.Value;
         _Self.Value = _Self.MaxValue * Mathf.Lerp((float)(_Self.Value / _Self.MaxValue), targetPercent, 0.1f);
-        if (Mathf.IsEqualApprox((float)(_Self.Value / _Self.MaxValue), targetPercent))
+        if (_Self.Value == last || Mathf.IsEqualApprox((float)(_Self.Value / _Self.MaxValue), targetPercent))
         {
             _Self.Value = _Self.MaxValue * targetPercent;
         }

@@ -21,16 +21,23 @@ public class BehaviourTreeTests
         var sequence = new BTSequence(Leaf(log, "a", BTState.YES), Leaf(log, "b", BTState.RUNNING, BTState.YES), Leaf(log, "c", BTState.NO));
         Assert.Equal(BTState.RUNNING, sequence.Run(0));
         Assert.Equal(new[] { "a", "b" }, log);
-        Assert.Equal(BTState.YES, sequence.Run(0));
-        Assert.Equal(new[] { "a", "b", "b" }, log);
+        // A resumed child that succeeds hands on to the children after it.
         Assert.Equal(BTState.NO, sequence.Run(0));
-        Assert.Equal(new[] { "a", "b", "b", "a", "b", "c" }, log);
+        Assert.Equal(new[] { "a", "b", "b", "c" }, log);
+        Assert.Equal(BTState.NO, sequence.Run(0));
+        Assert.Equal(new[] { "a", "b", "b", "c", "a", "b", "c" }, log);
 
         log.Clear();
         var selector = new BTSelector(Leaf(log, "a", BTState.NO), Leaf(log, "b", BTState.YES), Leaf(log, "c", BTState.YES));
         Assert.Equal(BTState.YES, selector.Run(0));
         Assert.Equal(new[] { "a", "b" }, log);
         Assert.Equal(BTState.NO, new BTSelector(Leaf(log, "x", BTState.NO)).Run(0));
+
+        log.Clear();
+        var resumed = new BTSelector(Leaf(log, "a", BTState.RUNNING, BTState.NO), Leaf(log, "b", BTState.YES));
+        Assert.Equal(BTState.RUNNING, resumed.Run(0));
+        Assert.Equal(BTState.YES, resumed.Run(0));
+        Assert.Equal(new[] { "a", "a", "b" }, log);
     }
 
     [Fact]

@@ -67,14 +67,30 @@ public class CombatTests
         turret.minAngle = turret.maxAngle = 0;
         turret.GlobalRotation = Mathf.Pi / 2;
         Assert.Equal(10, Fire(play, turret, "Shell", 10, DamageDecreaseMode.None, 0, target, close), 3);
-        // A laser burns for a second before it hurts, then by the second, also once its ammo has
-        // come back from a laser turret that has gone idle.
+        // A shell taken again from the pool keeps the turret's scale and its full hit points.
+        turret.ammoScale = 2;
+        var shell = Pool.Get<Ammo>(Scenes.S(Scenes.AmmoPath("Shell")));
+        HTileMap.Instance.AddChild(shell);
+        shell.Init(turret, Vector2.Zero, 10, 0, DamageDecreaseMode.None, target);
+        shell.HP -= 4;
+        shell.Release();
+        play.Wait(0.05f);
+        Assert.Same(shell, Pool.Get<Ammo>(Scenes.S(Scenes.AmmoPath("Shell"))));
+        HTileMap.Instance.AddChild(shell);
+        shell.Init(turret, Vector2.Zero, 10, 0, DamageDecreaseMode.None, target);
+        Assert.Equal(new Vector2(2, 2), shell.Scale);
+        Assert.Equal(10, shell.HP);
+        shell.Release();
+        // A laser burns for its turret's cooldown, hurting by the second and by what is left at its
+        // end, also once its ammo has come back from a laser turret that has gone idle.
         var idle = Place("Laser", new Vector2(-448, 320)).Turrets[0];
         var prey = Place("Scout", new Vector2(-448, 256), "speed", 0f, "maxHP", 100000f);
         Assert.True(play.Until(() => HTileMap.Instance.GetChildren().OfType<Ammo>().Any(a => a.Turret == idle), 3));
         var shot = HTileMap.Instance.GetChildren().OfType<Ammo>().Single(a => a.Turret == idle);
         prey.TakeDamage(1000000, 0, DamageType.Laser);
         Assert.True(play.Until(() => shot.GetParent() == null, 2));
+        Assert.InRange(Fire(play, turret, "Laser", 20, DamageDecreaseMode.None, 0, target), 5.5f, 6.7f);
+        turret.cd = 2;
         Assert.InRange(Fire(play, turret, "Laser", 20, DamageDecreaseMode.None, 0, target), 20, 20.7f);
     }
 
@@ -94,6 +110,8 @@ public class CombatTests
         var turret = Place("MG", new Vector2(-320, 320)).Turrets[0];
         var target = Outpost(play);
         Assert.Equal(10, Fire(play, turret, "Bullet", 10, DamageDecreaseMode.ShipDecrease, 0.5f, target), 3);
+        // The HP bar eases to the new value on its default step of 1.
+        Assert.True(play.Until(() => target.HPBar.GetNode<TextureProgress>("Bar").Value == 95, 2));
         Assert.Equal(5, Fire(play, turret, "Bullet", 10, DamageDecreaseMode.BuildingDecrease, 0.5f, target), 3);
         Assert.Equal(10 - 0.005f * (turret.GlobalPosition - target.Position).Length(),
             Fire(play, turret, "Bullet", 10, DamageDecreaseMode.DistanceDecrease, 0.005f, target), 3);
@@ -128,6 +146,11 @@ public class CombatTests
         play.Wait(0.1f);
         mg.TakeDamage(50, 0, DamageType.Laser);
         Assert.True(play.Until(() => mg.HP > 100, 3));
+        // A healing shot of ammo without its own hit points flies until it lands.
+        var far = Place("MG", new Vector2(-448, 320));
+        play.Wait(0.1f);
+        far.TakeDamage(50, 0, DamageType.Laser);
+        Assert.Equal(-5, Fire(play, healthy.Turrets[0], "Bullet", -5, DamageDecreaseMode.None, 0, far), 3);
 
         var outpost = Outpost(play);
         int credit = Game.Player.GetCredit();

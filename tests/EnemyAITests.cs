@@ -35,12 +35,15 @@ public class EnemyAITests
         var support = Of(play, EnemyAIType.Support);
         var surround = Of(play, EnemyAIType.Surround);
 
-        // Support holds station at arguments[1] from the first enemy, the outpost, after a whole turn.
+        // Support circles at arguments[1] from the first enemy, the outpost, by arguments[0] turns a tick.
         var outpost = EnemyManager.GetAll()[0];
         Assert.True(outpost.IsBuilding);
         var station = support.GetNode<Ship>("Ship").TargetPosition - outpost.GlobalPosition;
-        Assert.Equal(120, station.x, 2);
-        Assert.Equal(0, station.y, 2);
+        Assert.Equal(120, station.Length(), 2);
+        play.Wait(0.2f);
+        var later = support.GetNode<Ship>("Ship").TargetPosition - outpost.GlobalPosition;
+        Assert.Equal(120, later.Length(), 2);
+        Assert.InRange(Mathf.Abs(station.AngleTo(later)), 0.05f, 0.3f);
 
         // Surround heads to the origin from outside arguments[0], then aims a step ahead on that circle.
         Assert.Equal(Vector2.Zero, surround.GetNode<Ship>("Ship").TargetPosition);
@@ -55,6 +58,13 @@ public class EnemyAITests
         var target = raider.GetFirstTarget();
         float distance = (raider.GetNode<Ship>("Ship").TargetPosition - target.Position).Length();
         Assert.InRange(distance, 150, 225.01f);
+
+        // First in the list itself, Support circles the next enemy.
+        foreach (var u in EnemyManager.GetAll().TakeWhile(u => u != support))
+            u.TakeDamage(100000, 0, DamageType.Laser);
+        play.Wait(0.05f);
+        Assert.Same(support, EnemyManager.GetAll()[0]);
+        Assert.InRange((support.GetNode<Ship>("Ship").TargetPosition - EnemyManager.GetAll()[1].GlobalPosition).Length(), 117, 123);
 
         // With every other enemy gone, Support releases itself.
         foreach (var u in EnemyManager.GetAll().Where(u => u != support))

@@ -47,6 +47,7 @@ public class LevelTests
 
         var enemies = Enemies(play);
         enemies[0].TakeDamage(1000, 0, DamageType.Laser);
+        Assert.False(enemies[0].TakeDamage(1000, 0, DamageType.Laser));
         Assert.Equal("第 1 波   剩余敌人： 2", WaveText(play));
         enemies[1].TakeDamage(1000, 0, DamageType.Laser);
         enemies[2].TakeDamage(1000, 0, DamageType.Laser);
@@ -54,7 +55,14 @@ public class LevelTests
         play.Wait(0.05f);
         Assert.Equal(4, warner.GetChildren().OfType<WarnerNode>().Count());
 
-        ClearWave(play);
+        // The first enemy of a pack destroyed before the rest spawn leaves the wave in combat.
+        play.Do("press " + Ui + "Btn_Skip");
+        Assert.True(play.Until(() => Enemies(play).Length == 1, 1));
+        Enemies(play)[0].TakeDamage(1000, 0, DamageType.Laser);
+        play.Do("press " + Ui + "Btn_Skip").Wait(1);
+        Assert.Equal(3, Enemies(play).Length);
+        foreach (var u in Enemies(play))
+            u.TakeDamage(100000, 0, DamageType.Laser);
         Assert.Equal("Boss波次： 15", WaveText(play));
     }
 

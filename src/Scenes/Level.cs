@@ -90,7 +90,7 @@ public static partial class Scenes
         }
         var waveText = N<TextReceiver>("WaveText");
         spawner.Connect("StateChanged", waveText, "Message");
-        var bossBar = N<BossBar>("BossBar", "Visible", false, "Step", 0.01);
+        var bossBar = N<BossBar>("BossBar", "Visible", false);
         spawner.Connect("BossSpawned", bossBar, "OnBossSpawned");
         spawner.Connect("BossStateChanged", bossBar, "OnBossStateChanged");
         spawner.Connect("BossDestroyed", bossBar, "OnBossDestroyed");

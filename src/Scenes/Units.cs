@@ -45,7 +45,7 @@ public static partial class Scenes
             "buffId", "damage", "buff", S(BuffPath("Damage")), "range", 3f, "cd", 2f).With(
             N<Area2D>("Area", "CollisionLayer", 0).With(Circle(1)), RangeLine(), N<Timer>("Timer"),
             N<AreaEffect>("Pulse", "duration", 0.5f).With(N<Tween>("Tween")),
-            N<RippleEffect>("Ripple", "range", 192f, "length", 0.5f).With(N<Tween>("Tween")),
+            N<RippleEffect>("Ripple", "range", 192f, "length", 0.5f, "startAlpha", 1f).With(N<Tween>("Tween")),
             N<PosEffect>("Float", "pos2", new Vector2(0, -10), "duration", 0.3f, "pingPong", true).With(N<Tween>("Tween")),
             N<EffectGroup>("Group").With(N<AnimationEffect>("Anim", "animationName", "Spark")))));
         R("Interceptor", () => Unit("Interceptor", "拦截塔", "击落敌方弹药", 200, 28, 0, Building(1, 1), N<AntiAmmo>("AntiAmmo",
@@ -53,13 +53,13 @@ public static partial class Scenes
             N<Line2D>("Line"), N<Area2D>("Range", "CollisionLayer", 0, "CollisionMask", AmmoLayer).With(Circle(1)), RangeLine("RangeLine"))));
         R("Fighter", () => Unit("Fighter", "战斗机", "跟随集结点的舰船", 60, 20, 150, Ship(true), Turret("Bullet", 4, 3, 0.4f)).Values("dodgeRate", 0.2f));
 
-        R("Scout", () => EnemyShip("Scout", "侦察舰", 40, 80, EnemyAIType.Default, A<int>(), Turret("Bullet", 3, 3, 0.5f)).Values("dodgeRate", 0.1f));
-        R("Raider", () => EnemyShip("Raider", "突击舰", 60, 100, EnemyAIType.Assult, A(150),
+        R("Scout", () => EnemyShip("Scout", "侦察舰", 40, 80, EnemyAIType.Default, A<float>(), Turret("Bullet", 3, 3, 0.5f)).Values("dodgeRate", 0.1f));
+        R("Raider", () => EnemyShip("Raider", "突击舰", 60, 100, EnemyAIType.Assult, A(150f),
             Turret("Missile", 8, 4, 1.5f, "decreaseMode", DamageDecreaseMode.SpeedDecrease, "decreaseFactor", 0.02f)));
-        R("Support", () => EnemyShip("Support", "支援舰", 50, 120, EnemyAIType.Support, A(1, 120), Turret("HealLaser", 5, 3, 1, "isHealing", true, "isLaser", true, "priority", TargetPriority.LeastHP)));
-        R("Surround", () => EnemyShip("Surround", "包围舰", 50, 90, EnemyAIType.Surround, A(300),
+        R("Support", () => EnemyShip("Support", "支援舰", 50, 120, EnemyAIType.Support, A(0.002f, 120f), Turret("HealLaser", 5, 3, 1, "isHealing", true, "isLaser", true, "priority", TargetPriority.LeastHP)));
+        R("Surround", () => EnemyShip("Surround", "包围舰", 50, 90, EnemyAIType.Surround, A(300f),
             Turret("Shell", 10, 3, 1, "decreaseMode", DamageDecreaseMode.DistanceDecrease, "decreaseFactor", 0.01f, "maxAngle", 5f)));
-        R("Boss", () => EnemyShip("Boss", "旗舰", 600, 40, EnemyAIType.Default, A<int>(),
+        R("Boss", () => EnemyShip("Boss", "旗舰", 600, 40, EnemyAIType.Default, A<float>(),
             Turret("Laser", 15, 5, 2, "isLaser", true, "decreaseMode", DamageDecreaseMode.BuildingDecrease, "decreaseFactor", 0.5f),
             Turret("Missile", 12, 4, 2)));
         R("Outpost", () => Unit("Outpost", "前哨站", "", 200, 28, 0, Building(1, 1), N<CreditAtDeath>("CreditAtDeath", "credit", 50),
@@ -97,7 +97,7 @@ public static partial class Scenes
             .With(parts);
     }
 
-    private static Unit EnemyShip(string id, string name, float hp, float speed, EnemyAIType ai, Godot.Collections.Array<int> arguments, params Node[] turrets)
+    private static Unit EnemyShip(string id, string name, float hp, float speed, EnemyAIType ai, Godot.Collections.Array<float> arguments, params Node[] turrets)
     {
         return Unit(id, name, "", hp, 20, speed, turrets).With(Ship(false).With(N<Enemy>("Enemy", "type", ai, "arguments", arguments)))
             .Values("team", Team.Enemy, "InitOnReady", true);
@@ -110,7 +110,7 @@ public static partial class Scenes
     private static Gainer Gainer(float time, int credit) => N<Gainer>("Gainer", "deltaTime", time, "creditGain", credit).With(N<Timer>("Timer"));
 
     private static UnitHPBar HPBar(string name) =>
-        N<UnitHPBar>(name, "disappearTime", 2f, "animationLength", 0.2f).With(N<Tween>("Tween"), N<TextureProgress>("Bar", "Step", 0.01));
+        N<UnitHPBar>(name, "disappearTime", 2f, "animationLength", 0.2f).With(N<Tween>("Tween"), N<TextureProgress>("Bar"));
 
     /// <summary>
     /// A turret whose Range area reports targets entering and leaving, and which plays a sound on
