@@ -4,6 +4,8 @@ using Godot;
 public class MusicManager : Node
 {
     private const float animLength = 0.1f;
+    // Linear 0 is minus infinity in dB, which a fade cannot pass through; -80 dB is silent.
+    private const float silentDb = -80f;
 
     private static MusicManager instance;
 
@@ -53,8 +55,8 @@ public class MusicManager : Node
 
         if (currentPlayer != null)
         {
-            tween.InterpolateProperty(currentPlayer, "volume_db", GD.Linear2Db(1), GD.Linear2Db(0), animLength, Tween.TransitionType.Linear, Tween.EaseType.InOut, 0);
-            tween.InterpolateProperty(player, "volume_db", GD.Linear2Db(0), GD.Linear2Db(1), animLength, Tween.TransitionType.Linear, Tween.EaseType.InOut, animLength);
+            tween.InterpolateProperty(currentPlayer, "volume_db", GD.Linear2Db(1), silentDb, animLength, Tween.TransitionType.Linear, Tween.EaseType.InOut, 0);
+            tween.InterpolateProperty(player, "volume_db", silentDb, GD.Linear2Db(1), animLength, Tween.TransitionType.Linear, Tween.EaseType.InOut, animLength);
             tween.Start();
 
             await AsyncUtils.Delay(animLength);
@@ -66,7 +68,7 @@ public class MusicManager : Node
         else
         {
             player.Play();
-            tween.InterpolateProperty(player, "volume_db", GD.Linear2Db(0), GD.Linear2Db(1), animLength, Tween.TransitionType.Linear, Tween.EaseType.InOut, 0);
+            tween.InterpolateProperty(player, "volume_db", silentDb, GD.Linear2Db(1), animLength, Tween.TransitionType.Linear, Tween.EaseType.InOut, 0);
             tween.Start();
 
             await AsyncUtils.Delay(animLength);

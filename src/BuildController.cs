@@ -197,6 +197,7 @@ public class BuildController : Node2D
 		preBuilding.Init(shadowParent.GlobalPosition, Team.Player, 0);
 		preBuilding.Enable();
 		preBuilding.HideRange();
+		Base.Unit.HideRange();
 		// Selling refunds half the price, with integer division: 75 yields 37.
 		preBuilding.ReturnCredit = targetPrice / 2;
 

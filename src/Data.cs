@@ -23,7 +23,9 @@ public class Data : Node
             file.Close();
         }
         file.Open(path, File.ModeFlags.Read);
-        return file.GetAsText(true);
+        var text = file.GetAsText(true);
+        file.Close();
+        return text;
     }
 
     protected static void Save(string path, object content)

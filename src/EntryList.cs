@@ -22,7 +22,10 @@ public class EntryList : VBoxContainer
 
         AddChild(entry);
         if(_ClearCD)
+        {
             entry.cd = 0;
+            entry.ResetCD();
+        }
         return entry;
     }
 
@@ -46,6 +49,7 @@ public class EntryList : VBoxContainer
             if(n is Entry ee)
             {
                 ee.cd = 0;
+                ee.ResetCD();
             }
         }
     }

@@ -93,7 +93,7 @@ public class InputManager : Node
 /// <summary>
 /// 手指触碰。用于定义最小可触碰反应，单点为鼠标点击/手指触碰，多点为多指触碰。
 /// </summary>
-public class Finger : Godot.Object
+public class Finger : Reference
 {
 	/// <summary>
 	/// 手指的初始位置

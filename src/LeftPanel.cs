@@ -110,6 +110,10 @@ public class LeftPanel : MarginContainer
     public void SetInfomation(Unit u, bool destroyBtnVisible = true, bool upgradeVisible = true)
     {
         // 选中后必须连接信号，外部调用的话可能只调用到这的部分
+        if (IsInstanceValid(CurrentUnit) && CurrentUnit != u)
+        {
+            CurrentUnit.Disconnect("Destroyed", this, "Disappear");
+        }
         if (!u.IsConnected("Destroyed", this, "Disappear"))
         {
             u.Connect("Destroyed", this, "Disappear");
@@ -164,11 +168,11 @@ public class LeftPanel : MarginContainer
         int entryCount = u.upgradedUnitEntries != null ? u.upgradedUnitEntries.Count : 0;
         if (CheckValidity)
         {
-            // The enumeration also sees entries queued from the previous selection; a
-            // non-researched one there would lower the count again.
+            // The enumeration also sees entries queued from the previous selection; those are
+            // skipped so they do not lower the count again.
             foreach (var e in entries.GetChildren())
             {
-                if (e is Entry entry && !ResearchData.GetState(entry.id))
+                if (e is Entry entry && !entry.IsQueuedForDeletion() && !ResearchData.GetState(entry.id))
                 {
                     entryCount--;
                     entry.QueueFree();

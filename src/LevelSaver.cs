@@ -18,20 +18,23 @@ public class UnitSet {
 	public List<UnitInfo> UnitList { get; private set; } = new List<UnitInfo>();
 	public static UnitSet FromJson(string json) {
 		UnitSet set = new UnitSet();
-		var dict = (Godot.Collections.Dictionary)JSON.Parse(json).Result;
-		for (int i = 0; i < dict.Count; i++) {
-			set.UnitList.Add(new UnitInfo((string)dict["path"], (Vector2)dict["pos"]));
+		var list = (Godot.Collections.Array)JSON.Parse(json).Result;
+		foreach (Godot.Collections.Dictionary dict in list) {
+			var pos = (Godot.Collections.Array)dict["pos"];
+			set.UnitList.Add(new UnitInfo((string)dict["path"], new Vector2((float)pos[0], (float)pos[1])));
 		}
 		return set;
 	}
 	public virtual string ToJson() {
-		Godot.Collections.Dictionary<string, object> dict = new Godot.Collections.Dictionary<string, object>();
+		var list = new Godot.Collections.Array();
 		foreach (UnitInfo unitInfo in UnitList) {
+			Godot.Collections.Dictionary<string, object> dict = new Godot.Collections.Dictionary<string, object>();
 			dict.Add("path", unitInfo.PathToPrefab);
-            dict.Add("pos", unitInfo.Position);
+            dict.Add("pos", new Godot.Collections.Array { unitInfo.Position.x, unitInfo.Position.y });
+            list.Add(dict);
         }
 
-		return JSON.Print(dict);
+		return JSON.Print(list);
 	}
 }
 

@@ -29,6 +29,8 @@ public class ResearchPointMark : SelectableArea
 
     public override void Select()
     {
+        if (!Visible || !sprite.Visible)
+            return;
         base.Select();
         GlobalData.ResearchPoint += amount;
         GlobalData.Save();

@@ -65,6 +65,9 @@ public class ShowableUI : Control {
 
         await AsyncUtils.Delay(animateSpeed + delay);
 
+        if(isShowing)
+            return;
+
         Visible = false;
 
         EmitSignal(nameof(Disappeared));

@@ -23,6 +23,7 @@ public class UIComponent<T> : Control where T : Node
 
     private void GetHost()
     {
+        path = "..";
         for (var i = 0; i < maxLayers && host == null; i++)
         {
             host = GetNodeOrNull<T>(path);

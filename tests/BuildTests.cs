@@ -191,6 +191,12 @@ public class BuildTests
         play.Wait(0.05f);
         Assert.Null(built.Turrets[0].GetTarget());
 
+        // A unit selected before the one shown leaves the panel up when it is destroyed.
+        play.Tap(built.Position).Tap(factory.Position).Wait(0.3f);
+        built.TakeDamage(100000, 0, DamageType.Laser);
+        play.Wait(0.3f);
+        Assert.Equal(0, GameUI.LeftPanel.RectPosition.x);
+
         // Selling the factory takes its ship off the menu.
         play.Tap(factory.Position).Do("press " + panel + "Btn_Destory").Wait(0.05f);
         Assert.Empty(play.Get<Node>(Menu + "Unit").GetChildren().OfType<Entry>());

@@ -70,8 +70,12 @@ public class MapTests
         Assert.Equal("捷报", play.Get<Label>("PlanetSystem/UI/MessagePanel/VBox/Title/Label").Text);
         Assert.Equal("第一关已经占领，新的区域开放了", play.Get<Label>("PlanetSystem/UI/MessagePanel/VBox/Scroll/Content").Text);
         Assert.False(message.Visible);
+        // A message tapped while the panel is still closing shows it again.
+        ProgressData.AddProgress("UpdateMsg", 1);
+        play.Do("press PlanetSystem/UI/MessagePanel/Btn_Close").Tap("PlanetSystem/UpdateMessage").Wait(1);
+        Assert.True(play.Get<MessagePanel>("PlanetSystem/UI/MessagePanel").Visible);
 
-        play.Tap("PlanetSystem/ResearchPoint");
+        play.Tap("PlanetSystem/ResearchPoint").Tap("PlanetSystem/ResearchPoint");
         Assert.Equal(1, GlobalData.ResearchPoint);
         Assert.EndsWith("\n研究点数+1", play.Get<Label>("PlanetSystem/UI/TipPanel/H/Text").Text);
         // The mark hides after a real-time delay of the burst's 0.5 s, which a slow machine may give late.

@@ -35,6 +35,13 @@ public class StartTests
         Assert.True(ResearchData.GetState("Laser") && ResearchData.GetState("MG") && ResearchData.GetState("Solar"));
         Assert.Equal(2, ProgressData.GetProgress("Levels"));
         Assert.Equal(9, GlobalData.LastVersionCode);
+
+        // A level's unit set keeps each of its units through its JSON.
+        var set = new UnitSet();
+        set.UnitList.Add(new UnitInfo(Scenes.UnitPath("MG"), new Vector2(64, -32)));
+        set.UnitList.Add(new UnitInfo(Scenes.UnitPath("Solar"), new Vector2(-128, 96)));
+        Assert.Equal(new[] { (Scenes.UnitPath("MG"), new Vector2(64, -32)), (Scenes.UnitPath("Solar"), new Vector2(-128, 96)) },
+            UnitSet.FromJson(set.ToJson()).UnitList.Select(u => (u.PathToPrefab, u.Position)));
     }
 
     [Fact]
@@ -131,6 +138,8 @@ public class StartTests
         Assert.False(play.Get<MusicPlayer>("Research/Music").Playing);
 
         play.Start.Tree.ChangeScene(Scenes.Level1);
+        Assert.True(play.Until(() => map.VolumeDb < 0, 2));
+        Assert.InRange(map.VolumeDb, -80, 0);
         MusicPlayer Current() => play.Get<Node>("MusicManager").GetChildren().OfType<MusicPlayer>().Last();
         // The switch runs on real-time delays and the volume on the tween's frames; either may come last.
         Assert.True(play.Until(() => Current().Key == "Battle" && !Godot.Object.IsInstanceValid(map) && Current().VolumeDb == 0, 5));

@@ -138,6 +138,8 @@ namespace Godot
             SceneTree.QueueDelete(this);
         }
 
+        public bool IsQueuedForDeletion() => SceneTree.IsQueuedForDeletion(this);
+
         public override void Free()
         {
             if (IsFreed)

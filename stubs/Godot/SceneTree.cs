@@ -58,6 +58,8 @@ namespace Godot
                 deferred.Enqueue(a);
         }
 
+        internal static bool IsQueuedForDeletion(Node n) => deleteQueue.Contains(n);
+
         internal static void QueueDelete(Node n)
         {
             if (!deleteQueue.Contains(n))
