@@ -42,7 +42,8 @@ public class UnitHPBar : Component2D<Unit>
 
         }
 
-        // Exact comparison is valid since the snap below sets this exact value.
+        // Exact comparison is valid since the snap below sets this exact value; on a bar with a
+        // step it is rounded, and the easing below then leaves it where it is.
         if (_Self.Value == _Self.MaxValue * targetPercent)
         {
             return;
