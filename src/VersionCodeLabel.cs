@@ -2,6 +2,6 @@ using Godot;
 
 public class VersionCodeLabel : Label {
     public override void _Ready() {
-        Text = "V 1.8";
+        Text = GlobalData.VERSION_NAME;
     }
 }
