@@ -358,7 +358,7 @@ public class Ammo : Node2D, IPoolable
         {
             DoRangeDamage();
 
-            var eff = (Node2D)Pool.Get<IPoolable>(effect);
+            var eff = Pool.Get<Node2D>(effect);
             eff.Position = Position;
             GetParent().AddChild(eff);
         }

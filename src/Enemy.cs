@@ -98,7 +98,7 @@ public class Enemy:Component2D<Ship>
                 // radius, around the first other enemy in the list.
                 rot += Mathf.Pi * 2 * arguments[0];
                 Vector2 originPos = EnemyManager.GetAll().Find(e => e != unit).GlobalPosition;
-                originPos += Vector2.Right * Mathf.Cos(rot) * (float)arguments[1] + Vector2.Up * Mathf.Sin(rot) * (float)arguments[1];
+                originPos += Vector2.Right * Mathf.Cos(rot) * arguments[1] + Vector2.Up * Mathf.Sin(rot) * arguments[1];
                 Host.SetDestination(originPos);
                 self.Set("rot", rot);
                 return BTState.YES;

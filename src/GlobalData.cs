@@ -121,19 +121,19 @@ public class GlobalData : Node {
     }
 
     private T ReadGlobal<T>(string key) {
-        return (T)(object)config.GetValue(CATAGORY_GLOBAL, key, null);
+        return (T)config.GetValue(CATAGORY_GLOBAL, key, null);
     }
 
     private T ReadSetting<T>(string key) {
-        return (T)(object)config.GetValue(CATAGORY_SETTING, key, null);
+        return (T)config.GetValue(CATAGORY_SETTING, key, null);
     }
 
     private T ReadGlobal<T>(string key, T defaultVal) {
-        return (T)(object)config.GetValue(CATAGORY_GLOBAL, key, defaultVal);
+        return (T)config.GetValue(CATAGORY_GLOBAL, key, defaultVal);
     }
 
     private T ReadSetting<T>(string key, T defaultVal) {
-        return (T)(object)config.GetValue(CATAGORY_SETTING, key, defaultVal);
+        return (T)config.GetValue(CATAGORY_SETTING, key, defaultVal);
     }
 
     private static void SaveGlobal(string key, object val) {

@@ -3,7 +3,7 @@ using Godot;
 public class MoneyPanel : Label {
     private float value;
     public override void _Process(float delta) {
-        value = Mathf.Lerp(value, (float)GlobalData.ResearchPoint, 0.2f);
+        value = Mathf.Lerp(value, GlobalData.ResearchPoint, 0.2f);
         Text = $"研究点：{Mathf.RoundToInt(value)}";
     }
 }

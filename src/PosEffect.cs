@@ -43,7 +43,7 @@ public class PosEffect : Sprite, IEffect, IPoolable
 
 		if (packedScenePath != "")
 		{
-			packedScene = ResourceLoader.Load(packedScenePath) as PackedScene;
+			packedScene = ResourceLoader.Load<PackedScene>(packedScenePath);
 		}
 	}
 

@@ -72,7 +72,7 @@ public class ResearchInfoPanel : MarginContainer
         GlobalData.MiniumResearchCost = 100000; 
         foreach (var n in GetTree().GetNodesInGroup("r"))
         {
-            if ((n as ResearchNode) is ResearchNode researchNode)
+            if (n is ResearchNode researchNode)
             {
                 if (researchNode.state == ResearchState.Available && researchNode.cost < GlobalData.MiniumResearchCost)
                 {

@@ -39,7 +39,7 @@ public class ResearchNode : Area2D
         // Only direct children count, so deeper descendants are unlocked by their own parents.
         foreach (var n in GetChildren())
         {
-            if ((n as ResearchNode) is ResearchNode node)
+            if (n is ResearchNode node)
             {
                 nextNodes.Add(node);
             }

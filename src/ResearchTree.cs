@@ -17,7 +17,7 @@ public class ResearchTree : Node2D
 
         foreach (var n in GetTree().GetNodesInGroup("r"))
         {
-            if ((n as ResearchNode) is ResearchNode node)
+            if (n is ResearchNode node)
             {
                 // Add throws on a duplicate id, so every node needs its own.
                 researchNodes.Add(node.id, node);

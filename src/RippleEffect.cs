@@ -38,7 +38,7 @@ public class RippleEffect : Sprite, IEffect, IPoolable
 	{
 		if (packedScenePath != "")
 		{
-			packedScene = ResourceLoader.Load(packedScenePath) as PackedScene;
+			packedScene = ResourceLoader.Load<PackedScene>(packedScenePath);
 		}
 
 		tween = GetNode <Tween> ("Tween");

@@ -426,7 +426,7 @@ public class Turret : RangedUnitComponent
         List<InfoEntryContent> res = new List<InfoEntryContent>()
         {
             new InfoEntryContent(sprite.Texture),
-            new InfoEntryContent((damage < 0 ? "治疗" : (isLaser ? "每秒伤害" : "伤害")), damage < 0 ? (object)(-damage).ToString() : (ammoCount == 1 ? (object)damage.ToString() : (object)(damage.ToString() + "x" + ammoCount.ToString())),iconSize:48),
+            new InfoEntryContent((damage < 0 ? "治疗" : (isLaser ? "每秒伤害" : "伤害")), damage < 0 ? (-damage).ToString() : (ammoCount == 1 ? damage.ToString() : damage.ToString() + "x" + ammoCount.ToString()),iconSize:48),
             new InfoEntryContent("冷却时间",cd.ToString() + " s",iconSize:48),
             new InfoEntryContent("范围",(Mathf.Round(10f*rangeShape.Radius/64f)/10f).ToString() + "格",iconSize:48),
             new InfoEntryContent("追踪速度",rotateSpeed.ToString() + "°/s",iconSize:48)
