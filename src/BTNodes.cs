@@ -17,7 +17,7 @@ public class BTSequence : BTParent
 {
     public BTSequence(params BTNode[] children) : base(children)
     {
-        mRunnable = (nod, delta) =>
+        mRunnable = (node, delta) =>
         {
             int next = 0;
             if (last != null)
@@ -123,7 +123,7 @@ public class BTProcess : BTParent
     private Queue<BTNode> mQueue = new Queue<BTNode>();
     public BTProcess(params BTNode[] children) : base(children)
     {
-        mRunnable = (BTNode nod, float delta) =>
+        mRunnable = (BTNode node, float delta) =>
         {
             if (mQueue.Count == 0)
             {

@@ -201,9 +201,9 @@ public class BuildController : Node2D
 		// Selling refunds half the price, with integer division: 75 yields 37.
 		preBuilding.ReturnCredit = targetPrice / 2;
 
-		var x = effect.Instance<ParticleEffect>();
-		map.AddChild(x);
-		x.Position = preBuilding.Position;
+		var buildEffect = effect.Instance<ParticleEffect>();
+		map.AddChild(buildEffect);
+		buildEffect.Position = preBuilding.Position;
 
 		GameUI.LeftPanel.Disappear();
 		Normal(true);

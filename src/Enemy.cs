@@ -64,8 +64,8 @@ public class Enemy:Component2D<Ship>
             {
                 // arguments[0] is the base distance, scaled by 1 to 1.5.
                 float distance = arguments[0] * (GD.Randf() * 0.5f + 1);
-                Vector2 spawn = unit.GetFirstTarget().Position;
-                Host.SetDestination(spawn + distance * (spawn - GlobalPosition).Normalized().Rotated(Mathf.Pi * 2 * GD.Randf()));
+                Vector2 targetPosition = unit.GetFirstTarget().Position;
+                Host.SetDestination(targetPosition + distance * (targetPosition - GlobalPosition).Normalized().Rotated(Mathf.Pi * 2 * GD.Randf()));
                 return BTState.YES;
             }),
             new BTLeaf((n, d) =>

@@ -92,8 +92,8 @@ public class EnemyPack : Node
 		{
 			for (int j = 0; j < counts[i]; j++)
 			{
-				var angel = GD.Randf() * Mathf.Pi * 2;
-				spawnPositions.Add(Vector2.Right * distance * Mathf.Sin(angel) + Vector2.Down * distance * Mathf.Cos(angel));
+				var angle = GD.Randf() * Mathf.Pi * 2;
+				spawnPositions.Add(Vector2.Right * distance * Mathf.Sin(angle) + Vector2.Down * distance * Mathf.Cos(angle));
 			}
 		}
 	}

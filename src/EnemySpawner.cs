@@ -243,7 +243,7 @@ public class EnemySpawner : Node
 		}
 	}
 
-	private void OnBossStateChanged(float a, float __)
+	private void OnBossStateChanged(float value, float percent)
 	{
 		var hp = 0f;
 

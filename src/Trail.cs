@@ -9,7 +9,7 @@ public class Trail : Line2D
 	[Export]
 	public int maxCount;
 
-	List <Vector2> temp = new List<Vector2>();
+	List <Vector2> positions = new List<Vector2>();
 
 	private Node2D owner;
 
@@ -31,14 +31,14 @@ public class Trail : Line2D
 			return;
 		}
 
-		temp.Add(GlobalPosition);
+		positions.Add(GlobalPosition);
 
-		if (temp.Count > maxCount)
+		if (positions.Count > maxCount)
 		{
-			temp.RemoveAt(0);
+			positions.RemoveAt(0);
 		}
 
-		Points = temp.ToArray();
+		Points = positions.ToArray();
 
 		for (int i = 0; i < Points.Length; i++)
 		{
@@ -49,6 +49,6 @@ public class Trail : Line2D
 	public void Clear()
 	{
 		Points = new Vector2[]{ };
-		temp.Clear();
+		positions.Clear();
 	}
 }

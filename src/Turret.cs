@@ -46,7 +46,7 @@ public class Turret : RangedUnitComponent
     private CircleShape2D rangeShape;
     private float idleTimer = 0;
     private float fireTimer = 0;
-    private Vector2 tragetDirection;
+    private Vector2 targetDirection;
     [Export]
     public float damage = 0;
     [Export]
@@ -81,7 +81,7 @@ public class Turret : RangedUnitComponent
 
         Host.Register(this);
         Rotation = 0f;
-        tragetDirection = Vector2.Up.Rotated(GlobalRotation);
+        targetDirection = Vector2.Up.Rotated(GlobalRotation);
         fireTimer = cd * 0.1f;
         foreach (var i in GetNode<Node2D>("Heads").GetChildren())
         {
@@ -130,7 +130,7 @@ public class Turret : RangedUnitComponent
                 ResetTarget();
                 return;
             }
-            tragetDirection = target.Position - GlobalPosition;
+            targetDirection = target.Position - GlobalPosition;
             if (fireTimer == 0f)
             {
                 Shoot();
@@ -143,26 +143,26 @@ public class Turret : RangedUnitComponent
                 idleTimer += delta;
                 if (idleTimer >= idleCd)
                 {
-                    tragetDirection = Vector2.Up.Rotated(GD.Randf() * 360);
+                    targetDirection = Vector2.Up.Rotated(GD.Randf() * 360);
                     idleTimer = 0f;
                 }
             }
         }
-        float f = Mathf.Abs(GetDirection().AngleTo(tragetDirection));
+        float f = Mathf.Abs(GetDirection().AngleTo(targetDirection));
         if (f <= Mathf.Deg2Rad(rotateSpeed) * 0.01)
         {
             if (f >= 0.00001f)
             {
-                GlobalRotation = Vector2.Up.AngleTo(tragetDirection);
+                GlobalRotation = Vector2.Up.AngleTo(targetDirection);
             }
         }
         else
         {
-            Rotate(Mathf.Deg2Rad(rotateSpeed) * delta * Mathf.Sign(GetDirection().AngleTo(tragetDirection)));
+            Rotate(Mathf.Deg2Rad(rotateSpeed) * delta * Mathf.Sign(GetDirection().AngleTo(targetDirection)));
         }
         if (isLaser && Godot.Object.IsInstanceValid(laser) && laser.Turret == this)
         {
-            readyToFire = Godot.Object.IsInstanceValid(target) && (!requireAim || Mathf.Abs(GetDirection().AngleTo(tragetDirection)) <= Mathf.Deg2Rad(2));
+            readyToFire = Godot.Object.IsInstanceValid(target) && (!requireAim || Mathf.Abs(GetDirection().AngleTo(targetDirection)) <= Mathf.Deg2Rad(2));
 
             if (!readyToFire)
             {
@@ -182,7 +182,7 @@ public class Turret : RangedUnitComponent
 
     public void Shoot()
     {
-        readyToFire = IsTargetValid() && (!requireAim || Mathf.Abs(GetDirection().AngleTo(tragetDirection)) <= Mathf.Deg2Rad(2));
+        readyToFire = IsTargetValid() && (!requireAim || Mathf.Abs(GetDirection().AngleTo(targetDirection)) <= Mathf.Deg2Rad(2));
         if (!readyToFire)
         {
             return;
@@ -374,7 +374,7 @@ public class Turret : RangedUnitComponent
 
     public bool IsFiring()
     {
-        readyToFire = Godot.Object.IsInstanceValid(target) && (!requireAim || Mathf.Abs(GetDirection().AngleTo(tragetDirection)) <= Mathf.Deg2Rad(2));
+        readyToFire = Godot.Object.IsInstanceValid(target) && (!requireAim || Mathf.Abs(GetDirection().AngleTo(targetDirection)) <= Mathf.Deg2Rad(2));
         return readyToFire;
     }
 

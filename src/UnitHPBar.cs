@@ -10,7 +10,7 @@ public class UnitHPBar : Component2D<Unit>
     [Export]
     public float animationLength;
     private Tween _Tween;
-    private TextureProgress _Self;
+    private TextureProgress _Bar;
     private float timer = 0;
     private float targetPercent = 0;
     private bool isShowing = false;
@@ -19,9 +19,9 @@ public class UnitHPBar : Component2D<Unit>
     {
         base._Ready();
         _Tween = GetNode<Tween>("Tween");
-        _Self = GetNode<TextureProgress>("Bar");
+        _Bar = GetNode<TextureProgress>("Bar");
         Modulate = Colors.Transparent;
-        _Self.Value = _Self.MaxValue;
+        _Bar.Value = _Bar.MaxValue;
     }
 
     public override void _Process(float delta)
@@ -44,18 +44,18 @@ public class UnitHPBar : Component2D<Unit>
 
         // Exact comparison is valid since the snap below sets this exact value; on a bar with a
         // step it is rounded, and the easing below then leaves it where it is.
-        if (_Self.Value == _Self.MaxValue * targetPercent)
+        if (_Bar.Value == _Bar.MaxValue * targetPercent)
         {
             return;
         }
 
         // Moves 10% of the remaining gap each frame; the snap below ends the easing tail, also
         // where the bar's step rounds the move away.
-        var last = _Self.Value;
-        _Self.Value = _Self.MaxValue * Mathf.Lerp((float)(_Self.Value / _Self.MaxValue), targetPercent, 0.1f);
-        if (_Self.Value == last || Mathf.IsEqualApprox((float)(_Self.Value / _Self.MaxValue), targetPercent))
+        var last = _Bar.Value;
+        _Bar.Value = _Bar.MaxValue * Mathf.Lerp((float)(_Bar.Value / _Bar.MaxValue), targetPercent, 0.1f);
+        if (_Bar.Value == last || Mathf.IsEqualApprox((float)(_Bar.Value / _Bar.MaxValue), targetPercent))
         {
-            _Self.Value = _Self.MaxValue * targetPercent;
+            _Bar.Value = _Bar.MaxValue * targetPercent;
         }
     }
 

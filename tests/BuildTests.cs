@@ -11,10 +11,10 @@ public class BuildTests
     private static Play Touch(Play play, string what, Vector2 world)
     {
         var p = play.ScreenOf(world);
-        return play.Do(FormattableString($"{what} 0 {p.x} {p.y}"));
+        return play.Do(Invariant($"{what} 0 {p.x} {p.y}"));
     }
 
-    private static string FormattableString(System.FormattableString s) => System.FormattableString.Invariant(s);
+    private static string Invariant(System.FormattableString s) => System.FormattableString.Invariant(s);
 
     /// <summary>Builds an entry's unit on a cell centre, as a player does, and returns it.</summary>
     public static Unit Build(Play play, string entry, Vector2 world, string list = "Build/")
