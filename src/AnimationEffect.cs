@@ -4,7 +4,7 @@ public class AnimationEffect : AnimationPlayer, IEffect {
     [Export(PropertyHint.File)] public string packedScenePath = "";
     [Export] public string animationName;
     [Export] private bool playOnAwake;
-    private PackedScene packedScene, scene;
+    private PackedScene packedScene;
 
     public PackedScene GetPoolScene() {
         return packedScene;

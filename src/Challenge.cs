@@ -98,6 +98,6 @@ public class Challenge : Object
 
     public bool Check(string key, int value)
     {
-        return progressKey == key ? value < progressValue ? false : true : false;
+        return progressKey == key && value >= progressValue;
     }
 }

@@ -21,9 +21,8 @@ public class SelfRepair : UnitComponent
 
     public override List<InfoEntryContent> GetDatas()
     {
-        List<InfoEntryContent> datas = new List<InfoEntryContent>() { new InfoEntryContent("自动修复", Icons.SelfRepair),
+        return new List<InfoEntryContent>() { new InfoEntryContent("自动修复", Icons.SelfRepair),
         new InfoEntryContent("每秒修复", _RepairRate)
         };
-        return datas;
     }
 }
