@@ -37,8 +37,8 @@ public class AssemblePointer : Node2D
 
 		Vector2 pos = MainCamera.ScreenToGlobal(f.Position);
 
-		// 25 is a squared distance: a finger that moved more than 5 pixels was a drag, not a tap.
-		if ((f.OriginalPosition - f.Position).LengthSquared() > 25)
+		// A finger that moved more than 5 pixels was a drag, not a tap.
+		if ((f.OriginalPosition - f.Position).LengthSquared() > InputManager.MinimumSquaredDragDistance)
 		{
 			return;
 		}

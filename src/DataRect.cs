@@ -44,7 +44,7 @@ public class DataRect : TextureRect
 			}
 			else
 			{
-				if ((newTouch.Position - lastTouchPos).LengthSquared() > 25f) return;
+				if ((newTouch.Position - lastTouchPos).LengthSquared() > InputManager.MinimumSquaredDragDistance) return;
 				EmitSignal(nameof(Clicked), this);
 				EmitSignal(nameof(Pressed));
 			}

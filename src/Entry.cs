@@ -132,7 +132,7 @@ public class Entry : MarginContainer
 			switch(type)
 			{
 				case ButtonType.Build:
-					if ((touch.Position - firstMousePos).LengthSquared() > 25)
+					if ((touch.Position - firstMousePos).LengthSquared() > InputManager.MinimumSquaredDragDistance)
 						return;
 					if (Game.Player.GetCredit() >= price && BuildController.Instance.State == PointerState.Normal)
 					{

@@ -30,11 +30,11 @@ public class HTileMap : Node
 
 	public Vector2 GetCell(Vector2 pos) => (pos / (CellSize * Vector2.One)).Floor();
 	public Vector2 GetCellByScreen(Vector2 mousePos) => GetCell(MainCamera.ScreenToGlobal(mousePos));
-	public Vector2 GetCellCenter(Vector2 cellPos) => cellPos * 64 + Vector2.One * 32;
-	public Vector2 GetCellCorner(Vector2 cellPos) => cellPos * 64;
+	public Vector2 GetCellCenter(Vector2 cellPos) => cellPos * CellSize + Vector2.One * CellSize / 2;
+	public Vector2 GetCellCorner(Vector2 cellPos) => cellPos * CellSize;
 	public Vector2 GetCellCenterByScreen(Vector2 mousePos) => GetCellCenter(GetCellByScreen(mousePos));
 	public Vector2 GetCellCenterByGlobal(Vector2 pos) => GetCellCenter(GetCell(pos));
-	public Vector2 GetBuildingCenter(Vector2 cellPos, int height, int width) => GetCellCorner(cellPos) + Vector2.Right * (width % 2) * 32 + Vector2.Down * (height % 2) * 32;
+	public Vector2 GetBuildingCenter(Vector2 cellPos, int height, int width) => GetCellCorner(cellPos) + Vector2.Right * (width % 2) * CellSize / 2 + Vector2.Down * (height % 2) * CellSize / 2;
 	public Vector2 GetBuildingCenterByScreen(Vector2 mousePos, int height, int width) => GetBuildingCenter(GetCellByScreen(mousePos), height, width);
 	public Vector2 GetBuildingCenterByGlobal(Vector2 pos, int height, int width) => GetBuildingCenter(GetCell(pos), height, width);
 

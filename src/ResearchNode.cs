@@ -58,7 +58,7 @@ public class ResearchNode : Area2D
             else
             {
                 // A release more than 5 px from the press is a drag, not a click.
-                if ((lastFingerPos - evt.Position).LengthSquared() > Mathf.Pow(5, 2))
+                if ((lastFingerPos - evt.Position).LengthSquared() > InputManager.MinimumSquaredDragDistance)
                 {
                     return;
                 }
