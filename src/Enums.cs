@@ -65,6 +65,13 @@ public enum MovePattern
     Laser
 }
 
+public enum PointerState
+{
+    Normal,
+    Building,
+    Moving
+}
+
 public enum ResearchState
 {
     Locked,
@@ -86,6 +93,15 @@ public enum ShootSide
     Both,
     Alternate,
     AlternateInversed
+}
+
+public enum TargetPriority
+{
+    None, //优先级默认
+    Nearest, //最近目标
+    LeastHP, //血量最少目标
+    Ship, //飞船优先
+    Building,
 }
 
 public enum Team
