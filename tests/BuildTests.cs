@@ -11,10 +11,8 @@ public class BuildTests
     private static Play Touch(Play play, string what, Vector2 world)
     {
         var p = play.ScreenOf(world);
-        return play.Do(Invariant($"{what} 0 {p.x} {p.y}"));
+        return play.Do(System.FormattableString.Invariant($"{what} 0 {p.x} {p.y}"));
     }
-
-    private static string Invariant(System.FormattableString s) => System.FormattableString.Invariant(s);
 
     /// <summary>Builds an entry's unit on a cell centre, as a player does, and returns it.</summary>
     public static Unit Build(Play play, string entry, Vector2 world, string list = "Build/")
